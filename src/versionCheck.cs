@@ -1,0 +1,103 @@
+using System;
+using System.Windows.Forms;
+using System.Net;
+using System.IO;
+using System.Text;
+
+namespace SYDARIX
+{
+    class versionCheck
+    {
+        static string ver = string.Empty; static string log = string.Empty;
+
+        public static string GetPage(string url, Encoding Ec)
+        {
+            try
+            {
+                HttpWebRequest Req = (HttpWebRequest)HttpWebRequest.Create(url.ToString());
+                Req.ServicePoint.Expect100Continue = true;
+                Req.Method = "GET";
+                Req.Timeout = 2000;
+                Req.KeepAlive = true;
+                Req.UserAgent = "Mozilla/4.0 (compatible; MSIE 7.0; Windows NT 6.1; Trident/4.0; SLCC2; .NET CLR 2.0.50727; .NET CLR 3.5.30729; .NET CLR 3.0.30729; Media Center PC 6.0)";
+                Req.ContentType = "application/x-www-form-urlencoded";
+                StreamReader sr = new StreamReader(((HttpWebResponse)Req.GetResponse()).GetResponseStream(), Ec);
+                string strResult = sr.ReadToEnd();
+                sr.Close();
+                return strResult;
+            }
+            catch
+            {
+                return GetPage2(url, Ec);
+            }
+        }
+
+        private static string GetPage2(string url, Encoding Ec)
+        {
+            HttpWebRequest req = null;
+            HttpWebResponse response = null;
+            StreamReader str = null;
+            try
+            {
+                req = (HttpWebRequest)WebRequest.Create(url);
+                req.AllowAutoRedirect = true;
+                req.AllowWriteStreamBuffering = true;
+                req.Timeout = 1000;
+                response = (HttpWebResponse)req.GetResponse();
+                if (response.StatusCode == HttpStatusCode.OK && response.ContentLength < 1048576)
+                {
+                    str = new StreamReader(response.GetResponseStream(), Ec);
+                    return str.ReadToEnd();
+                }
+            }
+            catch (Exception ex)
+            {
+                throw ex;
+            }
+            finally
+            {
+                if (response != null)
+                {
+                    response.Close();
+                    response = null;
+                }
+                if (str != null)
+                {
+                    str.Close();
+                }
+                if (req != null)
+                {
+                    req = null;
+                }
+            }
+            return "";
+        }
+
+        public static bool getResult()
+        {
+            bool newver = false;
+            try
+            {
+                ver = versionCheck.GetPage(MyDefaultData.Def_SoftURL + MyDefaultData.Def_SoftName + "/Alike/version.txt", Encoding.Default);
+                log = versionCheck.GetPage(MyDefaultData.Def_SoftURL + MyDefaultData.Def_SoftName + "/Alike/log.txt", Encoding.Default);
+                if (ver.Trim().ToLower() != MyDefaultData.Def_Version.Trim().ToLower())//版本不一致
+                    newver = true;
+                else
+                    newver = false;
+            }
+            catch
+            {
+                MessageBox.Show("网络超时");
+                Environment.Exit(0);
+            }
+            return newver;
+        }
+        public static void upd()
+        {
+            Update up = new Update(ver, log, MyDefaultData.Def_SoftURL + MyDefaultData.Def_SoftName + "/Alike/" + MyDefaultData.Def_SoftName + ".exe");
+            Application.Run(up);
+            if (up.updatepro)
+                Environment.Exit(0);
+        }
+    }
+}
