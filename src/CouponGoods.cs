@@ -6,7 +6,6 @@ using System.Linq;
 using System.Web;
 using System.Data;
 using Top.Api;
-using Top.Api.Util;
 using Top.Api.Request;
 using Top.Api.Response;
 using Newtonsoft.Json;

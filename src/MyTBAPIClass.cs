@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using System.Text;
-using TopUtility;
 using System.Web;
 using System.Windows.Forms;
 

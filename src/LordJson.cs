@@ -1,0 +1,9 @@
+namespace LordJson
+{
+    /// <summary>
+    /// 领导通道
+    /// </summary>
+    public class Result2
+    {
+    }
+}

@@ -1,0 +1,18 @@
+#!/usr/bin/env bash
+# Installs what is missing (Debian packages), starts the stand-ins, builds and runs the tests under Mono and Xvfb.
+set -euo pipefail
+cd "$(dirname "$0")/.."
+need=""
+for p in mono-complete xvfb xauth ca-certificates-mono libsqlite3-0 python3-pyftpdlib python3-xlwt openssl; do
+    dpkg -s "$p" >/dev/null 2>&1 || need="$need $p"
+done
+if [ -n "$need" ]; then
+    apt-get update
+    DEBIAN_FRONTEND=noninteractive apt-get install -y $need
+fi
+[ -f stubs/start.sh ] && bash stubs/start.sh
+trap '[ -f stubs/stop.sh ] && bash stubs/stop.sh' EXIT
+export MONO_IOMAP=all
+export http_proxy=http://127.0.0.1:${STUB_PORT:-18888}/ https_proxy=http://127.0.0.1:${STUB_PORT:-18888}/
+export no_proxy=127.0.0.1,localhost
+xvfb-run -a dotnet test tests/Alike.Tests --logger "console;verbosity=normal"
