@@ -35,7 +35,8 @@ namespace SYDARIX.Tests
             {
                 if (!configured)
                 {
-                    Configuration config = ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None);
+                    var map = new ExeConfigurationFileMap { ExeConfigFilename = AppDomain.CurrentDomain.SetupInformation.ConfigurationFile };
+                    Configuration config = ConfigurationManager.OpenMappedExeConfiguration(map, ConfigurationUserLevel.None);
                     SetSetting(config, "wxHelperUrl", WxUrl);
                     SetSetting(config, "ftpHost", "127.0.0.1:" + (Environment.GetEnvironmentVariable("FTP_PORT") ?? "2121"));
                     config.Save(ConfigurationSaveMode.Modified);
