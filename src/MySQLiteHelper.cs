@@ -195,6 +195,7 @@ namespace SYDARIX
                     try
                     {
                         SQLiteDataReader reader = command.ExecuteReader(CommandBehavior.CloseConnection);
+                        reader.Read();
                         i = Convert.IsDBNull(reader[0]) ? 0 : Convert.ToDouble(reader[0]);
                         count = Convert.IsDBNull(reader[1]) ? 0 : Convert.ToInt32(reader[1]);
                     }
@@ -463,6 +464,7 @@ namespace SYDARIX
                 {
                     SQLiteCommand command = new SQLiteCommand(strSqlCount, conn);
                     SQLiteDataReader dr = command.ExecuteReader(CommandBehavior.CloseConnection);
+                    dr.Read();
                     count = (long)dr[0];//总记录数
                     SQLiteDataAdapter adapter = new SQLiteDataAdapter(strSql, conn);
                     adapter.Fill(ds, tablename);
@@ -557,7 +559,7 @@ namespace SYDARIX
 
                         command.CommandText = "select * from sydarix_withdraw where WithdrawNumber = " + WithdrawNumber;
                         SQLiteDataReader dr = command.ExecuteReader();
-                        if (!dr.HasRows)
+                        if (!dr.Read())
                             return false;
 
                         Account = dr["Account"].ToString();
@@ -571,7 +573,7 @@ namespace SYDARIX
                         command.Parameters.AddWithValue("@HandleTime", handleTime);
                         command.CommandText = "select * from sydarix_member where Account = @Account";
                         dr = command.ExecuteReader();
-                        if (!dr.HasRows)
+                        if (!dr.Read())
                             return false;
 
                         int IntegralRate1;
@@ -731,7 +733,7 @@ namespace SYDARIX
                         string accountOld = "";
                         string addTime = "";
                         SQLiteDataReader reader = command.ExecuteReader();
-                        if (reader.HasRows)
+                        if (reader.Read())
                         { 
                             isExist = true;
                             accountOld = reader["Account"].ToString();
@@ -992,6 +994,7 @@ namespace SYDARIX
 
                         command.CommandText = strCmdDivide;
                         SQLiteDataReader reader = command.ExecuteReader();
+                        reader.Read();
                         ticheng1 = Convert.ToDecimal(reader["FirstDivide"]);
                         ticheng2 = Convert.ToDecimal(reader["SecondDivide"]);
 
@@ -1051,6 +1054,7 @@ namespace SYDARIX
 
                         command.CommandText = strCmdDivide;
                         SQLiteDataReader reader = command.ExecuteReader();
+                        reader.Read();
                         decimal ticheng1 = Convert.ToDecimal(reader["FirstDivide"]);
                         decimal ticheng2 = Convert.ToDecimal(reader["SecondDivide"]);
 
@@ -1213,6 +1217,7 @@ namespace SYDARIX
 
                         command.CommandText = strSignCmd;
                         SQLiteDataReader reader = command.ExecuteReader();
+                        reader.Read();
                         residualIntegral = Convert.ToDecimal(reader["ResidualIntegral"]);
                         Freeze = Convert.ToDecimal(reader["Freeze"]);
                         Historical = Convert.ToDecimal(reader["Historical"]);
@@ -1715,7 +1720,7 @@ namespace SYDARIX
                 command.CommandText = "select Account,RoomID from sydarix_BindRecord where Orderid = '" + t.orderid + "' and AddTime >= datetime('" + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "', '-" + MyUserSettings.User_BindQueueTimeOut + " minute')";
                 using (SQLiteDataReader reader = command.ExecuteReader())
                 {
-                    if (reader.HasRows)
+                    if (reader.Read())
                     {
                         //还在有效期内
                         strBindid = reader["Account"].ToString();
@@ -1736,7 +1741,7 @@ namespace SYDARIX
                 command.CommandText = "select Account,RoomID from sydarix_Track where GoodsID = '" + t.suborderid.Split('_')[0] + "' and PID = '" + t.pid + "' and AddTime between datetime('" + t.ordertime.ToString("yyyy-MM-dd HH:mm:ss") + "', '-10 minute') and '" + t.ordertime.ToString("yyyy-MM-dd HH:mm:ss") + "' order by AddTime desc";
                 using (SQLiteDataReader reader = command.ExecuteReader())
                 {
-                    if (reader.HasRows)
+                    if (reader.Read())
                     {
                         //还在有效期内
                         strBindid = reader["Account"].ToString();
@@ -1862,9 +1867,10 @@ namespace SYDARIX
                 {
                     if (dr.HasRows)
                     {
-                        strBindidNickName = dr["NickName"].ToString();
+                        DataRow row = GetDataRow(dr);
+                        strBindidNickName = row["NickName"].ToString();
                         decimal firstDivide, secondDivide;
-                        bindFlg = IntegralChange(command, GetDataRow(dr), bindcomm, "TotalIntegral", out selfIntegral, out firstDivide, out secondDivide);
+                        bindFlg = IntegralChange(command, row, bindcomm, "TotalIntegral", out selfIntegral, out firstDivide, out secondDivide);
                     }
                     else
                         return;
@@ -1879,10 +1885,11 @@ namespace SYDARIX
                 {
                     if (dr.HasRows)
                     {
-                        Account1 = dr["Account"].ToString();
-                        Account1Room = dr["RoomID"].ToString();
+                        DataRow row = GetDataRow(dr);
+                        Account1 = row["Account"].ToString();
+                        Account1Room = row["RoomID"].ToString();
                         decimal firstDivide, secondDivide;
-                        firstFlg = IntegralChange(command, GetDataRow(dr), firstcomm, "FirstDivide", out Account1Integral, out firstDivide, out secondDivide);
+                        firstFlg = IntegralChange(command, row, firstcomm, "FirstDivide", out Account1Integral, out firstDivide, out secondDivide);
                         Account1TotalDivide = firstDivide + secondDivide + MyConvertClass.mTOi(firstcomm, -1);
                     }
                 }
@@ -1896,10 +1903,11 @@ namespace SYDARIX
                 {
                     if (dr.HasRows)
                     {
-                        Account2 = dr["Account"].ToString();
-                        Account2Room = dr["RoomID"].ToString();
+                        DataRow row = GetDataRow(dr);
+                        Account2 = row["Account"].ToString();
+                        Account2Room = row["RoomID"].ToString();
                         decimal firstDivide, secondDivide;
-                        secondFlg = IntegralChange(command, GetDataRow(dr), secondcomm, "SecondDivide", out Account2Integral, out firstDivide, out secondDivide);
+                        secondFlg = IntegralChange(command, row, secondcomm, "SecondDivide", out Account2Integral, out firstDivide, out secondDivide);
                         Account2TotalDivide = firstDivide + secondDivide + MyConvertClass.mTOi(secondcomm, -1);
                     }
                 }
@@ -2146,8 +2154,8 @@ namespace SYDARIX
                             command.CommandText = "select * from sydarix_refund where TradeParentId ='" + dt.TradeParentId + "' and TradeSubId ='" + dt.TradeSubId + "'";
                             using (SQLiteDataReader reader = command.ExecuteReader())
                             {
-                                isExist = reader.HasRows;
-                                status = reader[6].ToString().Trim();
+                                isExist = reader.Read();
+                                status = isExist ? reader[6].ToString().Trim() : "";
                             }
                             if (!isExist)
                             {
