@@ -1,0 +1,89 @@
+using System;
+using System.IO;
+using System.Threading;
+using System.Windows.Forms;
+using Xunit;
+
+namespace SYDARIX.Tests
+{
+    /// <summary>
+    /// J1 start (version check, licence login), J2 update, J3 main window opening.
+    /// </summary>
+    public class StartTests
+    {
+        [Fact]
+        public void VersionCheckSeesANewerVersionOnly()
+        {
+            try
+            {
+                TestEnv.Control("version", "29991231");
+                Assert.True(versionCheck.getResult());
+                TestEnv.Control("version", MyDefaultData.Def_Version);
+                Assert.False(versionCheck.getResult());
+            }
+            finally
+            {
+                TestEnv.Control("version", MyDefaultData.Def_Version);
+            }
+        }
+
+        [Fact]
+        public void LicenceLoginIsRefusedByTheServer()
+        {
+            using (var login = new Login())
+            {
+                Assert.Contains("返利机器人", login.Text);
+                Assert.False(login.login("seller01", "secret"));
+                Assert.Equal("账号或密码错误", login.Message);
+                Assert.NotEqual(DialogResult.OK, login.DialogResult);
+                Assert.Equal("", MyUserSettings.User_Token);
+                Assert.Equal("", MyUserSettings.User_Account);
+            }
+        }
+
+        [Fact]
+        public void UpdateDownloadsTheNewExeAndWritesTheScript()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "alike-update-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            Update.appPath = dir;
+            using (var up = new Update("29991231", "1. 修复\r\n2. 优化", MyDefaultData.Def_SoftURL + MyDefaultData.Def_SoftName + "/Alike/" + MyDefaultData.Def_SoftName + ".exe"))
+            {
+                // the script needs Windows' cmd: here it is written but cannot start
+                Assert.False(up.doUpdate());
+                Assert.False(up.updatepro);
+                Assert.Contains("update.bat", up.Message);
+            }
+            Assert.Contains("Stand-in for the new program file", File.ReadAllText(Path.Combine(dir, "Alike_new.exe")));
+            string bat = File.ReadAllText(Path.Combine(dir, "update.bat"));
+            Assert.StartsWith("@echo off\r\nset OldFile=Alike.exe\r\nset NewFile=Alike_new.exe\r\n:loop\r\ntaskkill /f /im %OldFile%", bat);
+            Assert.EndsWith("start %OldFile%\r\ndel %0", bat);
+        }
+
+        [Fact]
+        public void MainWindowOpensAndTakesLogFromOtherThreads()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "alike-main-" + Guid.NewGuid().ToString("N"));
+            MainForm.downloadpath = Path.Combine(dir, "download");
+            MainForm.folder = Path.Combine(dir, "upload");
+            TestEnv.FreshDb();
+            using (var form = new MainForm())
+            {
+                Assert.True(Directory.Exists(MainForm.downloadpath));
+                Assert.True(Directory.Exists(MainForm.folder));
+                form.Show();
+                var worker = new Thread(() => MainForm._DisLog("来自后台线程"));
+                worker.Start();
+                worker.Join();
+                DateTime end = DateTime.Now.AddSeconds(5);
+                while (!form.LogText.Contains("来自后台线程") && DateTime.Now < end)
+                {
+                    Application.DoEvents();
+                    Thread.Sleep(20);
+                }
+                Assert.Contains("来自后台线程", form.LogText);
+                form.Close();
+            }
+        }
+    }
+}
