@@ -13,8 +13,8 @@ namespace SYDARIX
     /// </summary>
     public class Login : Form
     {
-        private WatermarkTextBox txtAccount;
-        private WatermarkTextBox txtPassword;
+        private TextBox txtAccount;
+        private TextBox txtPassword;
         private Button btnLogin;
         private Button btnCancel;
         private Label lblMsg;
@@ -36,14 +36,19 @@ namespace SYDARIX
             this.StartPosition = FormStartPosition.CenterScreen;
             this.ClientSize = new Size(300, 190);
 
-            txtAccount = new WatermarkTextBox { Location = new Point(40, 25), Size = new Size(220, 21) };
-            txtPassword = new WatermarkTextBox { Location = new Point(40, 60), Size = new Size(220, 21), UseSystemPasswordChar = true };
-            lblMsg = new Label { Location = new Point(40, 92), Size = new Size(220, 36), ForeColor = Color.Red };
+            //提示文字用标签（WatermarkTextBox 的提示在 Mono 下不显示）
+            Label lblAccount = new Label { Text = "账号：", Location = new Point(30, 28), Size = new Size(50, 20) };
+            Label lblPassword = new Label { Text = "密码：", Location = new Point(30, 63), Size = new Size(50, 20) };
+            txtAccount = new TextBox { Location = new Point(80, 25), Size = new Size(190, 21) };
+            txtPassword = new TextBox { Location = new Point(80, 60), Size = new Size(190, 21), UseSystemPasswordChar = true };
+            lblMsg = new Label { Location = new Point(30, 92), Size = new Size(240, 36), ForeColor = Color.Red };
             btnLogin = new Button { Text = "登 录", Location = new Point(40, 135), Size = new Size(100, 32) };
             btnCancel = new Button { Text = "取 消", Location = new Point(160, 135), Size = new Size(100, 32) };
             btnLogin.Click += btnLogin_Click;
             btnCancel.Click += btnCancel_Click;
 
+            this.Controls.Add(lblAccount);
+            this.Controls.Add(lblPassword);
             this.Controls.Add(txtAccount);
             this.Controls.Add(txtPassword);
             this.Controls.Add(lblMsg);
@@ -51,9 +56,6 @@ namespace SYDARIX
             this.Controls.Add(btnCancel);
             this.AcceptButton = btnLogin;
             this.CancelButton = btnCancel;
-
-            txtAccount.WatermarkText = "账号";
-            txtPassword.WatermarkText = "密码";
         }
 
         /// <summary>

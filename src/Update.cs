@@ -57,6 +57,8 @@ namespace SYDARIX
             this.Controls.Add(txtLog);
             this.Controls.Add(lblMsg);
             this.Controls.Add(btnUpdate);
+            this.AcceptButton = btnUpdate;
+            this.ActiveControl = btnUpdate;
         }
 
         /// <summary>
@@ -120,7 +122,8 @@ namespace SYDARIX
 
             try
             {
-                File.WriteAllText(batFile, bat, Encoding.Default);
+                //不带BOM，cmd 才能认出第一行
+                File.WriteAllBytes(batFile, Encoding.Default.GetBytes(bat));
             }
             catch (Exception ex)
             {
@@ -139,7 +142,7 @@ namespace SYDARIX
             }
             catch (Exception ex)
             {
-                lblMsg.Text = "更新脚本无法启动（" + ex.Message + "），请手动运行 " + batFile;
+                lblMsg.Text = "更新脚本无法启动（需要 Windows），脚本已写入 update.bat";
                 MainForm._DisLog("更新脚本无法启动：" + ex.Message);
                 return false;
             }

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Text;
 using System.Threading;
 using System.Windows.Forms;
 using Xunit;
@@ -55,7 +56,7 @@ namespace SYDARIX.Tests
                 Assert.Contains("update.bat", up.Message);
             }
             Assert.Contains("Stand-in for the new program file", File.ReadAllText(Path.Combine(dir, "Alike_new.exe")));
-            string bat = File.ReadAllText(Path.Combine(dir, "update.bat"));
+            string bat = Encoding.ASCII.GetString(File.ReadAllBytes(Path.Combine(dir, "update.bat")));
             Assert.StartsWith("@echo off\r\nset OldFile=Alike.exe\r\nset NewFile=Alike_new.exe\r\n:loop\r\ntaskkill /f /im %OldFile%", bat);
             Assert.EndsWith("start %OldFile%\r\ndel %0", bat);
         }
