@@ -731,7 +731,7 @@ namespace SYDARIX
                         string accountOld = "";
                         string addTime = "";
                         SQLiteDataReader reader = command.ExecuteReader();
-                        if (reader.Read())
+                        if (reader.HasRows)
                         { 
                             isExist = true;
                             accountOld = reader["Account"].ToString();
@@ -1715,7 +1715,7 @@ namespace SYDARIX
                 command.CommandText = "select Account,RoomID from sydarix_BindRecord where Orderid = '" + t.orderid + "' and AddTime >= datetime('" + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "', '-" + MyUserSettings.User_BindQueueTimeOut + " minute')";
                 using (SQLiteDataReader reader = command.ExecuteReader())
                 {
-                    if (reader.Read())
+                    if (reader.HasRows)
                     {
                         //还在有效期内
                         strBindid = reader["Account"].ToString();
@@ -1736,7 +1736,7 @@ namespace SYDARIX
                 command.CommandText = "select Account,RoomID from sydarix_Track where GoodsID = '" + t.suborderid.Split('_')[0] + "' and PID = '" + t.pid + "' and AddTime between datetime('" + t.ordertime.ToString("yyyy-MM-dd HH:mm:ss") + "', '-10 minute') and '" + t.ordertime.ToString("yyyy-MM-dd HH:mm:ss") + "' order by AddTime desc";
                 using (SQLiteDataReader reader = command.ExecuteReader())
                 {
-                    if (reader.Read())
+                    if (reader.HasRows)
                     {
                         //还在有效期内
                         strBindid = reader["Account"].ToString();
@@ -1862,10 +1862,9 @@ namespace SYDARIX
                 {
                     if (dr.HasRows)
                     {
-                        DataRow mdr = GetDataRow(dr);
-                        strBindidNickName = mdr["NickName"].ToString();
+                        strBindidNickName = dr["NickName"].ToString();
                         decimal firstDivide, secondDivide;
-                        bindFlg = IntegralChange(command, mdr, bindcomm, "TotalIntegral", out selfIntegral, out firstDivide, out secondDivide);
+                        bindFlg = IntegralChange(command, GetDataRow(dr), bindcomm, "TotalIntegral", out selfIntegral, out firstDivide, out secondDivide);
                     }
                     else
                         return;
@@ -1880,11 +1879,10 @@ namespace SYDARIX
                 {
                     if (dr.HasRows)
                     {
-                        DataRow mdr = GetDataRow(dr);
-                        Account1 = mdr["Account"].ToString();
-                        Account1Room = mdr["RoomID"].ToString();
+                        Account1 = dr["Account"].ToString();
+                        Account1Room = dr["RoomID"].ToString();
                         decimal firstDivide, secondDivide;
-                        firstFlg = IntegralChange(command, mdr, firstcomm, "FirstDivide", out Account1Integral, out firstDivide, out secondDivide);
+                        firstFlg = IntegralChange(command, GetDataRow(dr), firstcomm, "FirstDivide", out Account1Integral, out firstDivide, out secondDivide);
                         Account1TotalDivide = firstDivide + secondDivide + MyConvertClass.mTOi(firstcomm, -1);
                     }
                 }
@@ -1898,11 +1896,10 @@ namespace SYDARIX
                 {
                     if (dr.HasRows)
                     {
-                        DataRow mdr = GetDataRow(dr);
-                        Account2 = mdr["Account"].ToString();
-                        Account2Room = mdr["RoomID"].ToString();
+                        Account2 = dr["Account"].ToString();
+                        Account2Room = dr["RoomID"].ToString();
                         decimal firstDivide, secondDivide;
-                        secondFlg = IntegralChange(command, mdr, secondcomm, "SecondDivide", out Account2Integral, out firstDivide, out secondDivide);
+                        secondFlg = IntegralChange(command, GetDataRow(dr), secondcomm, "SecondDivide", out Account2Integral, out firstDivide, out secondDivide);
                         Account2TotalDivide = firstDivide + secondDivide + MyConvertClass.mTOi(secondcomm, -1);
                     }
                 }
@@ -2149,8 +2146,8 @@ namespace SYDARIX
                             command.CommandText = "select * from sydarix_refund where TradeParentId ='" + dt.TradeParentId + "' and TradeSubId ='" + dt.TradeSubId + "'";
                             using (SQLiteDataReader reader = command.ExecuteReader())
                             {
-                                isExist = reader.Read();
-                                status = isExist ? reader[6].ToString().Trim() : "";
+                                isExist = reader.HasRows;
+                                status = reader[6].ToString().Trim();
                             }
                             if (!isExist)
                             {
