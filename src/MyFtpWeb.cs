@@ -25,7 +25,7 @@ namespace SYDARIX
         }
 
         /// <summary>
-        /// 上传文件到FTP目录
+        /// 上传文件到FTP目录（失败时抛出异常：订单上传据此不再上传 .end 标记）
         /// </summary>
         public bool Upload(string filename)
         {
@@ -52,7 +52,7 @@ namespace SYDARIX
             catch (Exception ex)
             {
                 MainForm._DisLog("FTP上传失败:" + filename + " " + ex.Message);
-                return false;
+                throw;
             }
         }
     }
