@@ -69,6 +69,7 @@ namespace SYDARIX
             InitChatPart();
             InitAffiliatePart();
             InitConsoleTabs();
+            AddSyncButtons(this);
         }
 
         partial void InitSettingsPart();
