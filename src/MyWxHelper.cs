@@ -31,7 +31,10 @@ namespace SYDARIX
         {
             get
             {
-                string url = ConfigurationManager.AppSettings["wxHelperUrl"];
+                // Mono: after System.Web.HttpUtility is first used, ConfigurationManager.AppSettings no
+                // longer reads the exe config; opening the file still does.
+                KeyValueConfigurationElement setting = ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None).AppSettings.Settings["wxHelperUrl"];
+                string url = setting == null ? null : setting.Value;
                 return string.IsNullOrEmpty(url) ? "http://127.0.0.1:18889/" : url.TrimEnd('/') + "/";
             }
         }
