@@ -17,6 +17,7 @@ namespace SYDARIX
         public static bool LoginWithCookie(string cookie)
         {
             MyJdInfoClass JdUser = MainForm.JdUser;
+            bool wasLogin = JdUser.JdIsLogin;
             JdUser.JdCookie.CookieStr = cookie;
 
             //账号信息
@@ -48,8 +49,11 @@ namespace SYDARIX
             JdUser.JdIsLogin = true;
             MainForm._showMsg("京东联盟登录成功：" + JdUser.unick + "，默认推广位：" + JdUser.defaultPid);
 
-            //开始同步京东订单
-            // TODO(lead): MyJdOrderSync is not on this branch; wire it here: new MyJdOrderSync().StartUpdate();
+            //开始同步京东订单（已登录时同步线程还在）
+            if (!wasLogin)
+            {
+                new MyJdOrderSync().StartUpdate();
+            }
             return true;
         }
     }

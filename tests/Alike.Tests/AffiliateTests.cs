@@ -208,13 +208,20 @@ namespace SYDARIX.Tests
         public void JdLoginSetsNickUnionIdAndDefaultPid()
         {
             MainForm.JdUser = new MyJdInfoClass();
+            try
+            {
+                Assert.True(MyJdLogin.LoginWithCookie("thor=T2; pin=jd_test_union"));
 
-            Assert.True(MyJdLogin.LoginWithCookie("thor=T2; pin=jd_test_union"));
-
-            Assert.True(MainForm.JdUser.JdIsLogin);
-            Assert.Equal("jd_test_union", MainForm.JdUser.unick);
-            Assert.Equal("1000123456", MainForm.JdUser.unionId);
-            Assert.Equal(JdPid, MainForm.JdUser.defaultPid);
+                Assert.True(MainForm.JdUser.JdIsLogin);
+                Assert.Equal("jd_test_union", MainForm.JdUser.unick);
+                Assert.Equal("1000123456", MainForm.JdUser.unionId);
+                Assert.Equal(JdPid, MainForm.JdUser.defaultPid);
+            }
+            finally
+            {
+                // the JD sync started by the login ends on this
+                MainForm.JdUser.JdIsLogin = false;
+            }
         }
 
         [Fact]
