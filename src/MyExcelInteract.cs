@@ -15,6 +15,11 @@ namespace SYDARIX
     class MyExcelInteract
     {
         /// <summary>
+        /// 显示保存对话框（测试时替换，不弹窗）
+        /// </summary>
+        internal static Func<SaveFileDialog, DialogResult> ShowSaveDialog = dialog => dialog.ShowDialog();
+
+        /// <summary>
         /// dgv is needed in both modes because it always supplies the header row, and drc must be
         /// non-null when formDB is true. In database mode each line gets a leading running number
         /// and an extra field after column 6. A 14-item row therefore becomes 16 tab-separated
@@ -33,7 +38,7 @@ namespace SYDARIX
 
             // Cancelling the dialog writes nothing; OpenFile creates the chosen file or truncates
             // an existing one.
-            if (fileDialog.ShowDialog() == DialogResult.OK)
+            if (ShowSaveDialog(fileDialog) == DialogResult.OK)
             {
                 Stream myStream;
                 myStream = fileDialog.OpenFile();

@@ -172,7 +172,7 @@ namespace SYDARIX
                     try
                     {
                         object simplyObj = command.ExecuteScalar();
-                        i = Convert.IsDBNull(simplyObj) || simplyObj == null ? 0 : (Double)simplyObj;
+                        i = Convert.IsDBNull(simplyObj) || simplyObj == null ? 0 : Convert.ToDouble(simplyObj);
                     }
                     catch
                     {
@@ -464,6 +464,7 @@ namespace SYDARIX
                     SQLiteCommand command = new SQLiteCommand(strSqlCount, conn);
                     SQLiteDataReader dr = command.ExecuteReader(CommandBehavior.CloseConnection);
                     count = (long)dr[0];//总记录数
+                    dr.Close();
                     SQLiteDataAdapter adapter = new SQLiteDataAdapter(strSql, conn);
                     adapter.Fill(ds, tablename);
                 }
