@@ -172,7 +172,7 @@ namespace SYDARIX
                     try
                     {
                         object simplyObj = command.ExecuteScalar();
-                        i = Convert.IsDBNull(simplyObj) || simplyObj == null ? 0 : (Double)simplyObj;
+                        i = Convert.IsDBNull(simplyObj) || simplyObj == null ? 0 : Convert.ToDouble(simplyObj);
                     }
                     catch
                     {
@@ -466,6 +466,7 @@ namespace SYDARIX
                     SQLiteDataReader dr = command.ExecuteReader(CommandBehavior.CloseConnection);
                     dr.Read();
                     count = (long)dr[0];//总记录数
+                    dr.Close();
                     SQLiteDataAdapter adapter = new SQLiteDataAdapter(strSql, conn);
                     adapter.Fill(ds, tablename);
                 }
