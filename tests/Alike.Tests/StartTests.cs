@@ -31,6 +31,7 @@ namespace SYDARIX.Tests
         [Fact]
         public void LicenceLoginIsRefusedByTheServer()
         {
+            MyUserSettings.User_Account = MyUserSettings.User_Token = "";
             using (var login = new Login())
             {
                 Assert.Contains("返利机器人", login.Text);
