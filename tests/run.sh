@@ -15,4 +15,11 @@ trap '[ -f stubs/stop.sh ] && bash stubs/stop.sh' EXIT
 export MONO_IOMAP=all
 export http_proxy=http://127.0.0.1:${STUB_PORT:-18888}/ https_proxy=http://127.0.0.1:${STUB_PORT:-18888}/
 export no_proxy=127.0.0.1,localhost
-xvfb-run -a dotnet test tests/Alike.Tests --logger "console;verbosity=normal"
+log=$(mktemp)
+rc=0
+xvfb-run -a dotnet test tests/Alike.Tests --logger "console;verbosity=normal" 2>&1 | tee "$log" || rc=$?
+passed=$(grep -Eo '^ +Passed: +[0-9]+' "$log" | grep -Eo '[0-9]+' | tail -n1)
+failed=$(grep -Eo '^ +Failed: +[0-9]+' "$log" | grep -Eo '[0-9]+' | tail -n1)
+echo "tests: ${passed:-0} passed, ${failed:-0} failed"
+rm -f "$log"
+exit $rc
