@@ -47,7 +47,7 @@ namespace SYDARIX
                 MainForm._DisLog("微信助手登录失败");
                 return false;
             }
-            MainForm.MyWxInfo = new MyWxInfoclass { wxid = (string)me["wxid"], name = (string)me["name"], headurl = (string)me["headurl"] };
+            MainForm.MyWxInfo = new MyWxInfoclass { wxid = (string)me["wxid"], wxid2 = (string)me["wxid2"], name = (string)me["name"], headurl = (string)me["headurl"] };
             LoadContacts();
             MainForm.MyWxIsLogin = true;
             MainForm._DisLog("微信登录成功：" + MainForm.MyWxInfo.name + "，好友" + myFriends.Count + "个，群" + myRoomChatlist.Count + "个");
@@ -69,6 +69,10 @@ namespace SYDARIX
             }
             myFriends = contacts["friends"].ToObject<List<MyWxInfoclass>>();
             myRoomChatlist = contacts["rooms"].ToObject<List<MyRoomChatclass>>();
+            for (int i = 0; i < myRoomChatlist.Count; i++)
+            {
+                myRoomChatlist[i].roomname = myRoomChatlist[i].roomname ?? (string)contacts["rooms"][i]["name"];
+            }
             myWxInfoList = new List<MyWxInfoclass>(myFriends);
         }
 
@@ -112,7 +116,8 @@ namespace SYDARIX
             {
                 return false;
             }
-            return Call("send", new JObject { ["to"] = to, ["text"] = text }) != null;
+            JObject ret = Call("send", new JObject { ["to"] = to, ["text"] = text });
+            return ret != null && (bool?)ret["ok"] == true;
         }
 
         /// <summary>
@@ -124,7 +129,8 @@ namespace SYDARIX
             {
                 return false;
             }
-            return Call("sendurl", new JObject { ["to"] = to, ["title"] = title, ["desc"] = desc, ["url"] = url, ["img"] = img }) != null;
+            JObject ret = Call("sendurl", new JObject { ["to"] = to, ["title"] = title, ["desc"] = desc, ["url"] = url, ["img"] = img });
+            return ret != null && (bool?)ret["ok"] == true;
         }
 
         /// <summary>

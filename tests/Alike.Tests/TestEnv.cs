@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Configuration;
 using System.IO;
 using System.Net;
+using System.Reflection;
 using System.Text;
 using System.Threading;
 using Newtonsoft.Json.Linq;
@@ -41,6 +42,9 @@ namespace SYDARIX.Tests
                     SetSetting(config, "ftpHost", "127.0.0.1:" + (Environment.GetEnvironmentVariable("FTP_PORT") ?? "2121"));
                     config.Save(ConfigurationSaveMode.Modified);
                     ConfigurationManager.RefreshSection("appSettings");
+                    // Mono's RefreshSection keeps its cached configuration (xunit read it first): drop it
+                    object cs = typeof(ConfigurationManager).GetField("configSystem", BindingFlags.NonPublic | BindingFlags.Static)?.GetValue(null);
+                    cs?.GetType().GetField("cfg", BindingFlags.NonPublic | BindingFlags.Instance)?.SetValue(cs, null);
                     configured = true;
                 }
                 string dir = Path.Combine(Path.GetTempPath(), "alike-tests");
