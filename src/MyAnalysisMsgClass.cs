@@ -1004,7 +1004,7 @@ namespace SYDARIX
                     MyRoomChatMemberclass superAccount_pair = new MyRoomChatMemberclass();
                     try
                     {
-                        superAccount_pair = MainForm.wxHelper.myRoomChatlist[myroomchatIndex].members.Find(member => member.name.Equals(superName));
+                        superAccount_pair = MainForm.wxHelper.myRoomChatlist[myroomchatIndex].members.Find(member => member.name.Equals(superName)) ?? superAccount_pair;
                     }
                     catch { }
 

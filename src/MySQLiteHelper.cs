@@ -463,6 +463,7 @@ namespace SYDARIX
                 {
                     SQLiteCommand command = new SQLiteCommand(strSqlCount, conn);
                     SQLiteDataReader dr = command.ExecuteReader(CommandBehavior.CloseConnection);
+                    dr.Read();
                     count = (long)dr[0];//总记录数
                     SQLiteDataAdapter adapter = new SQLiteDataAdapter(strSql, conn);
                     adapter.Fill(ds, tablename);
@@ -557,7 +558,7 @@ namespace SYDARIX
 
                         command.CommandText = "select * from sydarix_withdraw where WithdrawNumber = " + WithdrawNumber;
                         SQLiteDataReader dr = command.ExecuteReader();
-                        if (!dr.HasRows)
+                        if (!dr.Read())
                             return false;
 
                         Account = dr["Account"].ToString();
@@ -571,7 +572,7 @@ namespace SYDARIX
                         command.Parameters.AddWithValue("@HandleTime", handleTime);
                         command.CommandText = "select * from sydarix_member where Account = @Account";
                         dr = command.ExecuteReader();
-                        if (!dr.HasRows)
+                        if (!dr.Read())
                             return false;
 
                         int IntegralRate1;
@@ -731,7 +732,7 @@ namespace SYDARIX
                         string accountOld = "";
                         string addTime = "";
                         SQLiteDataReader reader = command.ExecuteReader();
-                        if (reader.HasRows)
+                        if (reader.Read())
                         { 
                             isExist = true;
                             accountOld = reader["Account"].ToString();
@@ -992,6 +993,7 @@ namespace SYDARIX
 
                         command.CommandText = strCmdDivide;
                         SQLiteDataReader reader = command.ExecuteReader();
+                        reader.Read();
                         ticheng1 = Convert.ToDecimal(reader["FirstDivide"]);
                         ticheng2 = Convert.ToDecimal(reader["SecondDivide"]);
 
@@ -1051,6 +1053,7 @@ namespace SYDARIX
 
                         command.CommandText = strCmdDivide;
                         SQLiteDataReader reader = command.ExecuteReader();
+                        reader.Read();
                         decimal ticheng1 = Convert.ToDecimal(reader["FirstDivide"]);
                         decimal ticheng2 = Convert.ToDecimal(reader["SecondDivide"]);
 
@@ -1213,6 +1216,7 @@ namespace SYDARIX
 
                         command.CommandText = strSignCmd;
                         SQLiteDataReader reader = command.ExecuteReader();
+                        reader.Read();
                         residualIntegral = Convert.ToDecimal(reader["ResidualIntegral"]);
                         Freeze = Convert.ToDecimal(reader["Freeze"]);
                         Historical = Convert.ToDecimal(reader["Historical"]);

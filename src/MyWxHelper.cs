@@ -191,7 +191,7 @@ namespace SYDARIX
             }
             catch (Exception ex)
             {
-                MainForm._DisLog("微信助手:" + path + " " + ex.Message);
+                MainForm._DisLog("微信助手:" + BaseUrl + path + " " + ex.Message);
                 return null;
             }
         }

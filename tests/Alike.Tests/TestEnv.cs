@@ -42,9 +42,16 @@ namespace SYDARIX.Tests
                     SetSetting(config, "ftpHost", "127.0.0.1:" + (Environment.GetEnvironmentVariable("FTP_PORT") ?? "2121"));
                     config.Save(ConfigurationSaveMode.Modified);
                     ConfigurationManager.RefreshSection("appSettings");
-                    // Mono's RefreshSection keeps its cached configuration (xunit read it first): drop it
-                    object cs = typeof(ConfigurationManager).GetField("configSystem", BindingFlags.NonPublic | BindingFlags.Static)?.GetValue(null);
-                    cs?.GetType().GetField("cfg", BindingFlags.NonPublic | BindingFlags.Instance)?.SetValue(cs, null);
+                    // Mono: RefreshSection keeps the cached file (xunit read it first), and System.Web puts in its
+                    // own config system on first use of HttpUtility, which under the test host has no appSettings.
+                    // Use System.Web once, then put in a new client config system (it reads the saved file).
+                    FieldInfo sys = typeof(ConfigurationManager).GetField("configSystem", BindingFlags.NonPublic | BindingFlags.Static);
+                    Type client = typeof(ConfigurationManager).Assembly.GetType("System.Configuration.ClientConfigurationSystem");
+                    if (sys != null && client != null)
+                    {
+                        MyConvertClass.UrlEncoding("a b", Encoding.UTF8);
+                        sys.SetValue(null, Activator.CreateInstance(client, true));
+                    }
                     configured = true;
                 }
                 string dir = Path.Combine(Path.GetTempPath(), "alike-tests");
