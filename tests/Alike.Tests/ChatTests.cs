@@ -487,7 +487,7 @@ namespace SYDARIX.Tests
             Assert.Equal((decimal)moneyOfInput, MyConvertClass.iTOm((decimal)money, rate));
         }
 
-        // J3: settings kept in config\settings.json; restoring them rebuilds the commands
+        // J3: settings kept in config\settings.json, loaded when the main window opens; the commands follow them
         [Fact]
         public void SettingsRoundTrip()
         {
@@ -510,7 +510,9 @@ namespace SYDARIX.Tests
                 MainForm.BuildCodeList();
                 Assert.Contains("机器人助手", Say("wxid_zhangsan", "帮助"));
 
-                Assert.True(MySettingsFile.Load());
+                using (new MainForm())
+                {
+                }
                 Assert.Equal("wxid_admin", MyUserSettings.User_AdminWxid);
                 Assert.Equal("wxid_bad", MyUserSettings.User_BlackList.Single().black_wxid);
                 Assert.Equal("mm_1_2_3", MyUserSettings.User_Groups.Single().GroupPid);
