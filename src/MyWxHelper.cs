@@ -84,7 +84,7 @@ namespace SYDARIX
             while (!MainForm.Stop && MainForm.MyWxIsLogin)
             {
                 JObject ret = Call("poll?wait=1", null);
-                if (ret == null)
+                if (ret == null || ret["msgs"] == null)
                 {
                     Thread.Sleep(1000);
                     continue;
