@@ -50,7 +50,7 @@ namespace SYDARIX
                 MainForm._DisLog("微信助手登录失败");
                 return false;
             }
-            MainForm.MyWxInfo = new MyWxInfoclass { wxid = (string)me["wxid"], name = (string)me["name"], headurl = (string)me["headurl"] };
+            MainForm.MyWxInfo = new MyWxInfoclass { wxid = (string)me["wxid"], wxid2 = (string)me["wxid2"], name = (string)me["name"], headurl = (string)me["headurl"] };
             LoadContacts();
             MainForm.MyWxIsLogin = true;
             MainForm._DisLog("微信登录成功：" + MainForm.MyWxInfo.name + "，好友" + myFriends.Count + "个，群" + myRoomChatlist.Count + "个");
@@ -72,6 +72,10 @@ namespace SYDARIX
             }
             myFriends = contacts["friends"].ToObject<List<MyWxInfoclass>>();
             myRoomChatlist = contacts["rooms"].ToObject<List<MyRoomChatclass>>();
+            for (int i = 0; i < myRoomChatlist.Count; i++)
+            {
+                myRoomChatlist[i].roomname = myRoomChatlist[i].roomname ?? (string)contacts["rooms"][i]["name"];
+            }
             myWxInfoList = new List<MyWxInfoclass>(myFriends);
         }
 
@@ -83,7 +87,7 @@ namespace SYDARIX
             while (!MainForm.Stop && MainForm.MyWxIsLogin)
             {
                 JObject ret = Call("poll?wait=1", null);
-                if (ret == null)
+                if (ret == null || ret["msgs"] == null)
                 {
                     Thread.Sleep(1000);
                     continue;
@@ -115,7 +119,8 @@ namespace SYDARIX
             {
                 return false;
             }
-            return Call("send", new JObject { ["to"] = to, ["text"] = text }) != null;
+            JObject ret = Call("send", new JObject { ["to"] = to, ["text"] = text });
+            return ret != null && (bool?)ret["ok"] == true;
         }
 
         /// <summary>
@@ -127,7 +132,8 @@ namespace SYDARIX
             {
                 return false;
             }
-            return Call("sendurl", new JObject { ["to"] = to, ["title"] = title, ["desc"] = desc, ["url"] = url, ["img"] = img }) != null;
+            JObject ret = Call("sendurl", new JObject { ["to"] = to, ["title"] = title, ["desc"] = desc, ["url"] = url, ["img"] = img });
+            return ret != null && (bool?)ret["ok"] == true;
         }
 
         /// <summary>
@@ -188,7 +194,7 @@ namespace SYDARIX
             }
             catch (Exception ex)
             {
-                MainForm._DisLog("微信助手:" + path + " " + ex.Message);
+                MainForm._DisLog("微信助手:" + BaseUrl + path + " " + ex.Message);
                 return null;
             }
         }

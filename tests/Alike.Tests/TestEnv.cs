@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Configuration;
 using System.IO;
 using System.Net;
+using System.Reflection;
 using System.Text;
 using System.Threading;
 using Newtonsoft.Json.Linq;
@@ -41,6 +42,16 @@ namespace SYDARIX.Tests
                     SetSetting(config, "ftpHost", "127.0.0.1:" + (Environment.GetEnvironmentVariable("FTP_PORT") ?? "2121"));
                     config.Save(ConfigurationSaveMode.Modified);
                     ConfigurationManager.RefreshSection("appSettings");
+                    // Mono: RefreshSection keeps the cached file (xunit read it first), and System.Web puts in its
+                    // own config system on first use of HttpUtility, which under the test host has no appSettings.
+                    // Use System.Web once, then put in a new client config system (it reads the saved file).
+                    FieldInfo sys = typeof(ConfigurationManager).GetField("configSystem", BindingFlags.NonPublic | BindingFlags.Static);
+                    Type client = typeof(ConfigurationManager).Assembly.GetType("System.Configuration.ClientConfigurationSystem");
+                    if (sys != null && client != null)
+                    {
+                        MyConvertClass.UrlEncoding("a b", Encoding.UTF8);
+                        sys.SetValue(null, Activator.CreateInstance(client, true));
+                    }
                     configured = true;
                 }
                 string dir = Path.Combine(Path.GetTempPath(), "alike-tests");
