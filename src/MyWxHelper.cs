@@ -72,10 +72,6 @@ namespace SYDARIX
             }
             myFriends = contacts["friends"].ToObject<List<MyWxInfoclass>>();
             myRoomChatlist = contacts["rooms"].ToObject<List<MyRoomChatclass>>();
-            for (int i = 0; i < myRoomChatlist.Count; i++)
-            {
-                myRoomChatlist[i].roomname = myRoomChatlist[i].roomname ?? (string)contacts["rooms"][i]["name"];
-            }
             myWxInfoList = new List<MyWxInfoclass>(myFriends);
         }
 

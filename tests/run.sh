@@ -18,8 +18,8 @@ export no_proxy=127.0.0.1,localhost
 log=$(mktemp)
 rc=0
 xvfb-run -a dotnet test tests/Alike.Tests --logger "console;verbosity=normal" 2>&1 | tee "$log" || rc=$?
-passed=$(grep -Eo '^ +Passed: +[0-9]+' "$log" | grep -Eo '[0-9]+' | tail -n1)
-failed=$(grep -Eo '^ +Failed: +[0-9]+' "$log" | grep -Eo '[0-9]+' | tail -n1)
+passed=$(grep -Eo '^ +Passed: +[0-9]+' "$log" | grep -Eo '[0-9]+' | tail -n1 || true)
+failed=$(grep -Eo '^ +Failed: +[0-9]+' "$log" | grep -Eo '[0-9]+' | tail -n1 || true)
 echo "tests: ${passed:-0} passed, ${failed:-0} failed"
 rm -f "$log"
 exit $rc

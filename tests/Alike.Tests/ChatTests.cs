@@ -95,7 +95,7 @@ namespace SYDARIX.Tests
                 form.Show();
                 FindButton(form, "微信登录").PerformClick();
                 DateTime end = DateTime.Now.AddSeconds(10);
-                while (!form.LogText.Contains("隐藏微信窗口") && DateTime.Now < end)
+                while (!form.LogText.Contains("隐藏微信窗口") && !form.LogText.Contains("没有找到微信窗口") && DateTime.Now < end)
                 {
                     Application.DoEvents();
                     Thread.Sleep(50);
@@ -103,7 +103,8 @@ namespace SYDARIX.Tests
                 Assert.True(MainForm.MyWxIsLogin);
                 Assert.Equal("wxid_robot", MainForm.MyWxInfo.wxid);
                 Assert.Equal("返利福利一群", MainForm.wxHelper.myRoomChatlist.Find(r => r.roomID == Room).roomname);
-                Assert.Contains("隐藏微信窗口失败", form.LogText);
+                // user32 is Windows-only: under Mono the call fails or finds no window, and says so
+                Assert.Matches("隐藏微信窗口失败|没有找到微信窗口", form.LogText);
 
                 TestEnv.Post(1, "wxid_zhangsan", "", "帮助");
                 Assert.Contains("机器人助手", TestEnv.WaitSentTo("wxid_zhangsan"));

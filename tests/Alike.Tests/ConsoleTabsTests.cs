@@ -313,11 +313,18 @@ namespace SYDARIX.Tests
         public void RestoredDefaultsSurviveAReload()
         {
             MyUserSettings.User_IntegralName = "金币";
-            form.RestoreDefaults();
-            Assert.Equal(MyDefaultData.Def_IntegralName, MyUserSettings.User_IntegralName);
-            MyUserSettings.User_IntegralName = "金币";
-            Assert.True(MySettingsFile.Load());
-            Assert.Equal(MyDefaultData.Def_IntegralName, MyUserSettings.User_IntegralName);
+            try
+            {
+                form.RestoreDefaults();
+                Assert.Equal(MyDefaultData.Def_IntegralName, MyUserSettings.User_IntegralName);
+                MyUserSettings.User_IntegralName = "金币";
+                Assert.True(MySettingsFile.Load());
+                Assert.Equal(MyDefaultData.Def_IntegralName, MyUserSettings.User_IntegralName);
+            }
+            finally
+            {
+                File.Delete(MySettingsFile.FilePath);
+            }
         }
     }
 }
