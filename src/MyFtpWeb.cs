@@ -17,9 +17,7 @@ namespace SYDARIX
 
         public MyFtpWeb(string host, string dir, string user, string password)
         {
-            // Mono: once System.Web.HttpUtility is used, AppSettings no longer reads the exe config; opening the file still does.
-            KeyValueConfigurationElement setting = ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None).AppSettings.Settings["ftpHost"];
-            string configHost = setting == null ? null : setting.Value;
+            string configHost = ConfigurationManager.AppSettings["ftpHost"];
             ftpHost = string.IsNullOrEmpty(configHost) ? host : configHost;
             ftpDir = dir;
             ftpUser = user;

@@ -31,10 +31,7 @@ namespace SYDARIX
         {
             get
             {
-                // Mono: after System.Web.HttpUtility is first used, ConfigurationManager.AppSettings no
-                // longer reads the exe config; opening the file still does.
-                KeyValueConfigurationElement setting = ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None).AppSettings.Settings["wxHelperUrl"];
-                string url = setting == null ? null : setting.Value;
+                string url = ConfigurationManager.AppSettings["wxHelperUrl"];
                 return string.IsNullOrEmpty(url) ? "http://127.0.0.1:18889/" : url.TrimEnd('/') + "/";
             }
         }
