@@ -5,7 +5,6 @@ namespace HeadCount
     /// </summary>
     public class CountData
     {
-        public int Code { get; set; }
         public Data Data { get; set; }
     }
 

@@ -6,7 +6,6 @@ namespace JsonAPIHighClass
     public class JsonAPIHighInfo
     {
         public string Code { get; set; }
-        public string Msg { get; set; }
         public Result Result { get; set; }
     }
 

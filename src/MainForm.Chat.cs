@@ -36,7 +36,7 @@ namespace SYDARIX
                         _DisLog("没有找到微信窗口");
                     }
                 }
-                catch (Exception ex) when (ex is DllNotFoundException || ex is EntryPointNotFoundException)
+                catch (Exception ex)
                 {
                     _DisLog("隐藏微信窗口失败（仅Windows）：" + ex.Message);
                 }

@@ -193,7 +193,13 @@ namespace SYDARIX
             Action set = () => form.lblStatus.Text = msg;
             if (form.InvokeRequired)
             {
-                form.BeginInvoke(set);
+                try
+                {
+                    form.BeginInvoke(set);
+                }
+                catch (InvalidOperationException)
+                {
+                }
             }
             else
             {

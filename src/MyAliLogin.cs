@@ -17,12 +17,12 @@ namespace SYDARIX
         public static bool LoginWithCookie(int index, string cookie)
         {
             MyAliInfoClass AliUser = index == 1 ? MainForm.AliUser1 : MainForm.AliUser2;
-            AliUser.AliCookie.CookieStr = cookie;
+            MyHttpCookie aliCookie = new MyHttpCookie { CookieStr = cookie };
 
             //账号信息
             MyHttpRequest hr = new MyHttpRequest();
             hr.TimeOut = 10000;
-            string retHtml = hr.HttpRequest("http://pub.alimama.com/common/getUnionPubContextInfo.json", AliUser.AliCookie);
+            string retHtml = hr.HttpRequest("http://pub.alimama.com/common/getUnionPubContextInfo.json", aliCookie);
             string memberId = MyConvertClass.SubString(retHtml, "\"memberid\":", ",").Trim('"', ' ');
             string nick = MyConvertClass.SubString(retHtml, "\"mmNick\":\"", "\"");
             long id;
@@ -36,7 +36,7 @@ namespace SYDARIX
             hr.SetDefault();
             hr.TimeOut = 10000;
             bool succ = false;
-            AliAdzone.AdzoneManage adzone = JsonFormat.Str_To_Class<AliAdzone.AdzoneManage>(hr.HttpRequest("http://pub.alimama.com/common/adzone/adzoneManage.json?tab=3&toPage=1&perPageSize=100&gcid=8", AliUser.AliCookie), out succ);
+            AliAdzone.AdzoneManage adzone = JsonFormat.Str_To_Class<AliAdzone.AdzoneManage>(hr.HttpRequest("http://pub.alimama.com/common/adzone/adzoneManage.json?tab=3&toPage=1&perPageSize=100&gcid=8", aliCookie), out succ);
             List<UserGuide> guides = new List<UserGuide>();
             if (succ && adzone.Data != null && adzone.Data.Pagelist != null)
             {
@@ -64,6 +64,7 @@ namespace SYDARIX
             }
 
             bool wasLogin = AliUser.AliIsLogin;
+            AliUser.AliCookie = aliCookie;
             AliUser.MemberID = memberId;
             AliUser.AliNic = nick;
             AliUser.AliGuid = Guid.NewGuid().ToString("N");

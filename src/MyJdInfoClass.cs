@@ -1,6 +1,3 @@
-using System;
-using System.Windows.Forms;
-
 namespace SYDARIX
 {
     /// <summary>
@@ -13,7 +10,6 @@ namespace SYDARIX
         public string unionId = string.Empty;
         public string defaultPid = string.Empty;
         public MyHttpCookie JdCookie = new MyHttpCookie();
-        public DateTime LoginTime = DateTime.Now;
         public bool manual = false;//手动触发
     }
 }

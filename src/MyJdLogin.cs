@@ -18,13 +18,13 @@ namespace SYDARIX
         {
             MyJdInfoClass JdUser = MainForm.JdUser;
             bool wasLogin = JdUser.JdIsLogin;
-            JdUser.JdCookie.CookieStr = cookie;
+            MyHttpCookie jdCookie = new MyHttpCookie { CookieStr = cookie };
 
             //账号信息
             MyHttpRequest hr = new MyHttpRequest();
             hr.TimeOut = 10000;
             bool succ = false;
-            JdUserJson.JdUser user = JsonFormat.Str_To_Class<JdUserJson.JdUser>(hr.HttpRequest(JdUnionUrl + "/api/user/getUserInfo", JdUser.JdCookie), out succ);
+            JdUserJson.JdUser user = JsonFormat.Str_To_Class<JdUserJson.JdUser>(hr.HttpRequest(JdUnionUrl + "/api/user/getUserInfo", jdCookie), out succ);
             if (!succ || user.Code != 200 || user.Content == null || user.Content.User == null)
             {
                 MainForm._DisLog("京东联盟登录失败：未取得账号信息");
@@ -34,7 +34,7 @@ namespace SYDARIX
             //推广位
             hr.SetDefault();
             hr.TimeOut = 10000;
-            promotionJson.promotion sites = JsonFormat.Str_To_Class<promotionJson.promotion>(hr.HttpRequest(JdUnionUrl + "/api/promotion/siteList", JdUser.JdCookie), out succ);
+            promotionJson.promotion sites = JsonFormat.Str_To_Class<promotionJson.promotion>(hr.HttpRequest(JdUnionUrl + "/api/promotion/siteList", jdCookie), out succ);
             if (!succ || sites.PromotionSite == null || sites.PromotionSite.Length == 0)
             {
                 MainForm._DisLog("京东联盟登录失败：没有推广位，请先在联盟后台创建");
@@ -42,10 +42,10 @@ namespace SYDARIX
             }
             promotionJson.PromotionSite2 site = sites.PromotionSite.FirstOrDefault(s => s.IsDefault == 1) ?? sites.PromotionSite[0];
 
+            JdUser.JdCookie = jdCookie;
             JdUser.unick = user.Content.User.Pin;
             JdUser.unionId = user.Content.User.Pk.ToString();
             JdUser.defaultPid = site.Pid != null ? site.Pid.ToString() : JdUser.unionId + "_" + site.SiteId + "_" + site.Id;
-            JdUser.LoginTime = DateTime.Now;
             JdUser.JdIsLogin = true;
             MainForm._showMsg("京东联盟登录成功：" + JdUser.unick + "，默认推广位：" + JdUser.defaultPid);
 

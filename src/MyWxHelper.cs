@@ -25,8 +25,6 @@ namespace SYDARIX
         /// </summary>
         public Action<MyWxMsgclass> OnMessage = msg => new MyAnalysisMsgClass().AnalysisMsg(msg);
 
-        private Thread recvThread;
-
         public string BaseUrl
         {
             get
@@ -52,8 +50,7 @@ namespace SYDARIX
             MainForm.MyWxIsLogin = true;
             MainForm._DisLog("微信登录成功：" + MainForm.MyWxInfo.name + "，好友" + myFriends.Count + "个，群" + myRoomChatlist.Count + "个");
 
-            recvThread = new Thread(ReceiveLoop) { IsBackground = true };
-            recvThread.Start();
+            new Thread(ReceiveLoop) { IsBackground = true }.Start();
             return true;
         }
 

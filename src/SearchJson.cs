@@ -8,7 +8,6 @@ namespace SearchJson
     public class Search
     {
         public Data Data { get; set; }
-        public bool Ok { get; set; }
     }
 
     public class Data

@@ -67,6 +67,30 @@ namespace SYDARIX.Tests
             }
         }
 
+        [Theory]
+        [InlineData("查 夏季新款雪纺连衣裙", "★ 领券后：89元\n★ 预计返：14.56 积分")]
+        [InlineData("看看这个 https://item.taobao.com/item.htm?id=560000000104", "★下单获得：【8.06】积分。")]
+        [InlineData("【无线蓝牙耳机】￥TbEarbud102￥ 复制这条信息打开手机淘宝", "★下单获得：【9.67】积分。")]
+        [InlineData("€Dress88€", "★下单获得：【14.56】积分。")]
+        [InlineData("https://item.jd.com/100012345601.html", "★下单获得：【2.81】积分。")]
+        public void PostedMessagesReachTheConvertersWhenLoggedIn(string text, string expected)
+        {
+            // as the robot joins them: the message through AnalysisMsg, the accounts as their logins leave them
+            MainForm.AliUser1 = AliAccount();
+            MainForm.JdUser = new MyJdInfoClass { JdIsLogin = true, defaultPid = JdPid };
+            MainForm.JdUser.JdCookie.CookieStr = "thor=T1";
+            MainForm.BuildCodeList();
+
+            new MyAnalysisMsgClass().AnalysisMsg(new MyWxMsgclass { type = 1, sender = Sender, recver = "wxid_robot", roomchat = "", src = text });
+
+            DateTime end = DateTime.Now.AddSeconds(10);
+            while (!TestEnv.SentTextTo(Sender).Contains(expected) && DateTime.Now < end)
+            {
+                Thread.Sleep(200);
+            }
+            Assert.Contains(expected, TestEnv.SentTextTo(Sender));
+        }
+
         [Fact]
         public void KeywordFindsCouponGoodsWithTheHigherInsideCoupon()
         {

@@ -14,6 +14,11 @@ namespace SYDARIX.Tests
     {
         private readonly string platform = MyUserSettings.User_ShortUrlPlatform;
 
+        public ConvertTests()
+        {
+            TestEnv.FreshDb();
+        }
+
         public void Dispose()
         {
             MyUserSettings.User_ShortUrlPlatform = platform;

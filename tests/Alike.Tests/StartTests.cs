@@ -48,13 +48,21 @@ namespace SYDARIX.Tests
         {
             string dir = Path.Combine(Path.GetTempPath(), "alike-update-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(dir);
+            string appPath = Update.appPath;
             Update.appPath = dir;
-            using (var up = new Update("29991231", "1. 修复\r\n2. 优化", MyDefaultData.Def_SoftURL + MyDefaultData.Def_SoftName + "/Alike/" + MyDefaultData.Def_SoftName + ".exe"))
+            try
             {
-                // the script needs Windows' cmd: here it is written but cannot start
-                Assert.False(up.doUpdate());
-                Assert.False(up.updatepro);
-                Assert.Contains("update.bat", up.Message);
+                using (var up = new Update("29991231", "1. 修复\r\n2. 优化", MyDefaultData.Def_SoftURL + MyDefaultData.Def_SoftName + "/Alike/" + MyDefaultData.Def_SoftName + ".exe"))
+                {
+                    // the script needs Windows' cmd: here it is written but cannot start
+                    Assert.False(up.doUpdate());
+                    Assert.False(up.updatepro);
+                    Assert.Contains("update.bat", up.Message);
+                }
+            }
+            finally
+            {
+                Update.appPath = appPath;
             }
             Assert.Contains("Stand-in for the new program file", File.ReadAllText(Path.Combine(dir, "Alike_new.exe")));
             string bat = Encoding.ASCII.GetString(File.ReadAllBytes(Path.Combine(dir, "update.bat")));

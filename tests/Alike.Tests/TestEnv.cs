@@ -52,6 +52,8 @@ namespace SYDARIX.Tests
                         MyConvertClass.UrlEncoding("a b", Encoding.UTF8);
                         sys.SetValue(null, Activator.CreateInstance(client, true));
                     }
+                    // every request of the program goes to the stand-in proxy, whatever the environment says
+                    WebRequest.DefaultWebProxy = new WebProxy("http://127.0.0.1:" + (Environment.GetEnvironmentVariable("STUB_PORT") ?? "18888") + "/");
                     configured = true;
                 }
                 string dir = Path.Combine(Path.GetTempPath(), "alike-tests");
