@@ -1,6 +1,7 @@
 #!/bin/bash
-# Starts the program here: the stand-ins (stubs/start.sh), a build when the sources are newer than
-# the exe, then Alike.exe under Mono with every HTTP(S) request sent to the stand-in proxy.
+# Starts the program here: the Debian packages it misses (install.sh), the stand-ins (stubs/start.sh),
+# a build when the sources are newer than the exe, then Alike.exe
+# under Mono with every HTTP(S) request sent to the stand-in proxy.
 # Display: $DISPLAY when set, otherwise a virtual one (xvfb-run -a).
 # Ports: STUB_PORT (proxy, 18888), WX_PORT (chat helper, 18889), FTP_PORT (2121).
 set -e
@@ -8,6 +9,7 @@ cd "$(dirname "$0")"
 STUB_PORT=${STUB_PORT:-18888}; WX_PORT=${WX_PORT:-18889}; FTP_PORT=${FTP_PORT:-2121}
 export STUB_PORT WX_PORT FTP_PORT
 
+bash install.sh
 bash stubs/start.sh
 
 CONF=${CONF:-Release}
