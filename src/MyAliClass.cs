@@ -199,8 +199,7 @@ namespace SYDARIX
             //3.1创建List
             List<MyOrder> listMyOrder_taokeTK3 = new List<MyOrder>();
 
-            // These file names carry no MemberID, unlike the ones above.
-            String str_orderExcelFileName_taokeTK3 = MainForm.downloadpath + "\\TaokeIsvDetail" + DateTime.Now.ToString("yyyyMMddHHmmss") + ".xls";
+            String str_orderExcelFileName_taokeTK3 = MainForm.downloadpath + "\\TaokeIsvDetail" + DateTime.Now.ToString("yyyyMMddHHmmss") + AliUser.MemberID + ".xls";
             String str_refunfExcelFileName_taokeTK3 = "";
             //3.2 根据URI生成对应的excel表单(只能一次生成一个表单)
             String Url_taokeTK3 = "https://pub.alimama.com/report/getTbkThirdPaymentDetails.json?queryType=2&payStatus=&DownloadID=DOWNLOAD_REPORT_TK3_PUB&startTime=" + StartTime + "&endTime=" + EndTime;
@@ -220,7 +219,7 @@ namespace SYDARIX
             if (listMyOrder_taokeTK3 != null && listMyOrder_taokeTK3.Count != 0)
             {
                 List<RefundOrder> refundorderList_taokeTK3 = new List<RefundOrder>();
-                str_refunfExcelFileName_taokeTK3 = MainForm.downloadpath + "\\TaokeIsvRefundDetailReport" + DateTime.Now.ToString("yyyyMMddHHmmss") + ".xls";
+                str_refunfExcelFileName_taokeTK3 = MainForm.downloadpath + "\\TaokeIsvRefundDetailReport" + DateTime.Now.ToString("yyyyMMddHHmmss") + AliUser.MemberID + ".xls";
                 string Url2_taokeTK3 = "https://pub.alimama.com/report/getNewTbkRefundPaymentDetails.json?refundType=2&searchType=1&DownloadID=DOWNLOAD_EXPORT_CPSPAYMENT_REFUND_OVERVIEW&startTime=" + StartTime + "&endTime=" + EndTime;
                 if (exceldownload(Url2_taokeTK3, str_refunfExcelFileName_taokeTK3, AliUser.AliCookie.CookieStr)) {
                     refundorderList_taokeTK3 = readRefundfile(str_refunfExcelFileName_taokeTK3, AliUser.AliNic, ref tableRefundList);

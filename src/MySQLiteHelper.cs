@@ -561,13 +561,19 @@ namespace SYDARIX
                         command.CommandText = "select * from sydarix_withdraw where WithdrawNumber = " + WithdrawNumber;
                         SQLiteDataReader dr = command.ExecuteReader();
                         if (!dr.Read())
+                        {
+                            dr.Close();
                             return false;
+                        }
 
                         Account = dr["Account"].ToString();
                         IntegralRate = Convert.ToInt32(dr["IntegralRate"]);
                         Amount = Convert.ToDecimal(dr["Amount"]);
                         if (Convert.ToInt32(dr["Status"]) != 1)
+                        {
+                            dr.Close();
                             return false;
+                        }
                         dr.Close();
 
                         command.Parameters.AddWithValue("@Account", Account);
@@ -575,7 +581,10 @@ namespace SYDARIX
                         command.CommandText = "select * from sydarix_member where Account = @Account";
                         dr = command.ExecuteReader();
                         if (!dr.Read())
+                        {
+                            dr.Close();
                             return false;
+                        }
 
                         int IntegralRate1;
                         decimal Freeze,
@@ -1217,15 +1226,17 @@ namespace SYDARIX
                         }
 
                         command.CommandText = strSignCmd;
-                        SQLiteDataReader reader = command.ExecuteReader();
-                        reader.Read();
-                        residualIntegral = Convert.ToDecimal(reader["ResidualIntegral"]);
-                        Freeze = Convert.ToDecimal(reader["Freeze"]);
-                        Historical = Convert.ToDecimal(reader["Historical"]);
-                        UserGroup = reader["UserGroup"].ToString();
-                        TotalIntegral = Convert.ToDecimal(reader["TotalIntegral"]);
-                        Divide = Convert.ToDecimal(reader["Divide"]);
-                        CollectionAccount = reader["CollectionAccount"].ToString();
+                        using (SQLiteDataReader reader = command.ExecuteReader())
+                        {
+                            reader.Read();
+                            residualIntegral = Convert.ToDecimal(reader["ResidualIntegral"]);
+                            Freeze = Convert.ToDecimal(reader["Freeze"]);
+                            Historical = Convert.ToDecimal(reader["Historical"]);
+                            UserGroup = reader["UserGroup"].ToString();
+                            TotalIntegral = Convert.ToDecimal(reader["TotalIntegral"]);
+                            Divide = Convert.ToDecimal(reader["Divide"]);
+                            CollectionAccount = reader["CollectionAccount"].ToString();
+                        }
                     }
                     catch
                     {

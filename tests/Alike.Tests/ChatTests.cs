@@ -50,8 +50,14 @@ namespace SYDARIX.Tests
         private static string Say(string sender, string text, string room = "", string to = null)
         {
             int mark = Mark();
-            new MyAnalysisMsgClass().AnalysisMsg(new MyWxMsgclass { type = 1, sender = sender, recver = "wxid_robot", roomchat = room, src = text });
+            Send(sender, text, room);
             return SentSince(mark, to ?? (room == "" ? sender : room));
+        }
+
+        /// <summary>`sender` says `text` (in `room`), as the receive loop hands it on.</summary>
+        private static void Send(string sender, string text, string room = "")
+        {
+            new MyAnalysisMsgClass().AnalysisMsg(new MyWxMsgclass { type = 1, sender = sender, recver = "wxid_robot", roomchat = room, src = text });
         }
 
         private static void Sql(string sql)
@@ -143,13 +149,14 @@ namespace SYDARIX.Tests
             Assert.Null(Row("sydarix_withdraw", "Account='wxid_zhangsan'"));
         }
 
-        // J5 + J17: 提现 freezes the whole integral, tells the admin the quick commands; 通过提现N only from the admin
+        // J5 + J17: 提现 freezes the whole integral, tells the admin the quick commands; 通过提现N only from the admin, once
         [Fact]
         public void WithdrawThenAdminApproves()
         {
             MyUserSettings.User_AdminWxid = "wxid_admin";
             MyUserSettings.User_WithdrawIsInteger = true;
             AddMember("wxid_zhangsan", "张三", 25.5m, payee: "13800000000");
+            AddMember("wxid_wangwu", "王五", 20m, payee: "13900000000");
             int mark = Mark();
             Assert.Contains("已申请兑换“25”积分", Say("wxid_zhangsan", "提现", Room));
             string notice = SentSince(mark, "wxid_admin");
@@ -167,7 +174,11 @@ namespace SYDARIX.Tests
             Assert.Equal(2, Convert.ToInt32(Row("sydarix_withdraw", "WithdrawNumber=1")["Status"]));
             Assert.Equal(0m, Integral("wxid_zhangsan", "Freeze"));
             Assert.Equal(25m, Integral("wxid_zhangsan", "Historical"));
-            Assert.Contains("请确认指令是否有误", Say("wxid_admin", "通过提现1"));
+            mark = Mark();
+            Send("wxid_admin", "通过提现1");
+            Send("wxid_wangwu", "提现");   // right after the refused repeat the database is free for a write
+            Assert.Contains("请确认指令是否有误", SentSince(mark, "wxid_admin"));
+            Assert.Contains("已申请兑换", SentSince(mark, "wxid_wangwu"));
         }
 
         // J18: 拒绝提现N gives the frozen integral back
@@ -231,10 +242,14 @@ namespace SYDARIX.Tests
         {
             AddMember("wxid_zhangsan", "张三", 12.5m, payee: "13800000000");
             AddOrder("1000000000001", "wxid_zhangsan", DateTime.Now);
-            string reply = Say("wxid_zhangsan", "余额");
+            int mark = Mark();
+            Send("wxid_zhangsan", "余额");
+            Send("wxid_zhangsan", "提现");   // right after the query the database is free for a write
+            string reply = SentSince(mark, "wxid_zhangsan");
             Assert.Contains("订单总数：1笔", reply);
             Assert.Contains("可以兑换：12.5积分", reply);
             Assert.Contains("收款账号：13800000000", reply);
+            Assert.Contains("已申请兑换", reply);
         }
 
         // J10

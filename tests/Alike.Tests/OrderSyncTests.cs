@@ -38,7 +38,7 @@ namespace SYDARIX.Tests
         public void Dispose()
         {
             MainForm.MyWxIsLogin = false;
-            MainForm.AliUser1.AliIsLogin = false;   // a sync thread still waiting ends on the logout
+            MainForm.AliUser1.AliIsLogin = MainForm.AliUser2.AliIsLogin = false;   // a sync thread still waiting ends on the logout
             MainForm.JdUser.JdIsLogin = false;
             MainForm.Stop = false;
             MyUserSettings.User_FrozenComm = frozenComm;
@@ -251,14 +251,14 @@ namespace SYDARIX.Tests
 
         // ---- sync runs against the stand-ins
 
-        private static void RunUntil(Func<bool> done, int seconds = 60)
+        private static void RunUntil(Func<bool> done, int seconds = 60, bool stop = true)
         {
             DateTime end = DateTime.Now.AddSeconds(seconds);
             while (!done() && DateTime.Now < end)
             {
                 Thread.Sleep(200);
             }
-            MainForm.Stop = true;
+            MainForm.Stop = stop;
             Assert.True(done());
         }
 
@@ -325,6 +325,32 @@ namespace SYDARIX.Tests
             string[] lines = Ftp(data, WebRequestMethods.Ftp.DownloadFile).Replace("\r", "").Split('\n');
             Assert.Equal(MyUserSettings.User_Account, lines[0]);
             Assert.Contains(lines, l => l.StartsWith("mm_123456789_20000001_30000001,") && l.Contains(",1000000000000009,"));
+        }
+
+        // two logged-in accounts: 60-day presses start both syncs at once; each keeps its own third-party report
+        [Fact]
+        public void TwoAccountsSyncTheirThirdPartyOrdersApart()
+        {
+            MyUserSettings.User_SynchroFromDay = DateTime.Now.AddDays(-60);
+            using (var form = new MainForm())
+            {
+                MainForm.AliUser1 = new MyAliInfoClass { AliIsLogin = true, MemberID = "123456789", AliNic = "测试淘客", AliGuid = Guid.NewGuid().ToString("N") };
+                MainForm.AliUser1.AliCookie.CookieStr = "_tb_token_=T0KEN; unb=2200000001";
+                MainForm.AliUser2 = new MyAliInfoClass { AliIsLogin = true, MemberID = "987654321", AliNic = "测试淘客二", AliGuid = Guid.NewGuid().ToString("N") };
+                MainForm.AliUser2.AliCookie.CookieStr = "_tb_token_=T0KEN; unb=2200000002";
+                new MyAliClass().StartUpdate(1);
+                new MyAliClass().StartUpdate(2);
+                RunUntil(() => Row("select * from sydarix_order where orderid = '2000000000000002'") != null, stop: false);   // both first runs are over
+                for (int i = 0; i < 8; i++)
+                {
+                    MainForm.RequestManualSync();
+                    RunUntil(() => !MainForm.AliUser1.manual && !MainForm.AliUser2.manual, stop: i == 7);
+                }
+                Assert.DoesNotContain("taokeIsvDetail", form.LogText);
+            }
+            DataTable t = MySQLiteHelper.tableSqlSelect("select orderid, AliNic from sydarix_order where orderid in ('1000000000000007','1000000000000008','2000000000000002','2000000000000003') order by orderid").Tables[0];
+            Assert.Equal(new[] { "1000000000000007:测试淘客", "1000000000000008:测试淘客", "2000000000000002:测试淘客二", "2000000000000003:测试淘客二" },
+                t.Rows.Cast<DataRow>().Select(r => r["orderid"] + ":" + r["AliNic"]));
         }
     }
 }

@@ -1,8 +1,13 @@
 using System;
+using System.CodeDom.Compiler;
+using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Text;
 using System.Threading;
 using System.Windows.Forms;
+using System.Xml.Linq;
+using Microsoft.CSharp;
 using Xunit;
 
 namespace SYDARIX.Tests
@@ -68,6 +73,32 @@ namespace SYDARIX.Tests
             string bat = Encoding.ASCII.GetString(File.ReadAllBytes(Path.Combine(dir, "update.bat")));
             Assert.StartsWith("@echo off\r\nset OldFile=Alike.exe\r\nset NewFile=Alike_new.exe\r\n:loop\r\ntaskkill /f /im %OldFile%", bat);
             Assert.EndsWith("start %OldFile%\r\ndel %0", bat);
+        }
+
+        // J2: the config that the update writes beside the program (MyAddConfig reads it from the exe's folder,
+        // so a small program started from a folder with the built exe and config writes it) stays XML
+        [Fact]
+        public void UpdateConfigGetsTheRedirectInsideRuntime()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "alike-config-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            string exe = typeof(MyAddConfig).Assembly.Location;
+            File.Copy(exe, Path.Combine(dir, "Alike.exe"));
+            File.Copy(exe + ".config", Path.Combine(dir, "Alike.exe.config"));
+            var options = new CompilerParameters(new[] { "System.dll" }, Path.Combine(dir, "writeConfig.exe")) { GenerateExecutable = true };
+            CompilerResults built = new CSharpCodeProvider().CompileAssemblyFromSource(options,
+                "class P { static void Main() { System.Console.Write(System.Type.GetType(\"SYDARIX.MyAddConfig, Alike\").GetMethod(\"writeConfig\").Invoke(null, null)); } }");
+            Assert.Empty(built.Errors);
+            var psi = new ProcessStartInfo("mono", "writeConfig.exe") { WorkingDirectory = dir, UseShellExecute = false, RedirectStandardOutput = true };
+            using (Process p = Process.Start(psi))
+            {
+                Assert.Equal("True", p.StandardOutput.ReadToEnd());
+                p.WaitForExit();
+            }
+            XElement runtime = XDocument.Load(Path.Combine(dir, "Alike.exe.config.update")).Root.Element("runtime");
+            XNamespace asm = "urn:schemas-microsoft-com:asm.v1";
+            Assert.Equal(2, runtime.Elements(asm + "assemblyBinding").Count());
+            Assert.Contains("HtmlAgilityPack", runtime.Elements(asm + "assemblyBinding").Last().ToString());
         }
 
         [Fact]
