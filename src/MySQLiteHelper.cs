@@ -194,10 +194,12 @@ namespace SYDARIX
                 {
                     try
                     {
-                        SQLiteDataReader reader = command.ExecuteReader(CommandBehavior.CloseConnection);
-                        reader.Read();
-                        i = Convert.IsDBNull(reader[0]) ? 0 : Convert.ToDouble(reader[0]);
-                        count = Convert.IsDBNull(reader[1]) ? 0 : Convert.ToInt32(reader[1]);
+                        using (SQLiteDataReader reader = command.ExecuteReader(CommandBehavior.CloseConnection))
+                        {
+                            reader.Read();
+                            i = Convert.IsDBNull(reader[0]) ? 0 : Convert.ToDouble(reader[0]);
+                            count = Convert.IsDBNull(reader[1]) ? 0 : Convert.ToInt32(reader[1]);
+                        }
                     }
                     catch
                     {

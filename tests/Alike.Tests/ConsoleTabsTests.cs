@@ -305,6 +305,9 @@ namespace SYDARIX.Tests
             Assert.Equal(10, days[now.ToString("yyyy-MM-dd")]);
             Assert.Equal(5.5, days[yesterday.ToString("yyyy-MM-dd")]);
             Assert.Contains("昨日：16.80", form.lblLord.Text);
+            // right after the statistics the database is free for a member's write
+            new MyAnalysisMsgClass().AnalysisMsg(new MyWxMsgclass { type = 1, sender = "wxid_c", recver = "wxid_robot", roomchat = "", src = "签到" });
+            Assert.Equal(1, Convert.ToInt32(Row("select SignCount from sydarix_member where Account = 'wxid_c'")[0]));
         }
 
         // ---- J33 default settings
