@@ -16,7 +16,7 @@ namespace SYDARIX
             string xmlStr = string.Empty;
             try
             {
-                using (FileStream xmlFile = new FileStream("Alike.exe.config", FileMode.Open))
+                using (FileStream xmlFile = new FileStream(Path.Combine(Application.StartupPath, "Alike.exe.config"), FileMode.Open))
                 {
                     using (StreamReader sr = new StreamReader(xmlFile))
                     {
@@ -120,6 +120,20 @@ namespace SYDARIX
                         }
                         inded = true;
                     }
+                }
+                sr.Close();
+                //  没有程序集重定向时，放进 runtime 节（没有 runtime 节时新建一个）
+                if (!inded)
+                {
+                    int at = bindingConfig_before.IndexOf("</runtime>");
+                    if (at < 0)
+                    {
+                        at = bindingConfig_before.LastIndexOf("</configuration>");
+                        bindingConfig = "  <runtime>\r\n" + bindingConfig + "  </runtime>\r\n";
+                    }
+                    at = bindingConfig_before.LastIndexOf('\n', at) + 1;
+                    bindingConfig_after = bindingConfig_before.Substring(at);
+                    bindingConfig_before = bindingConfig_before.Substring(0, at);
                 }
                 //  拼接修改后的xml
                 bindingConfig_new = bindingConfig_before + bindingConfig + bindingConfig_after;

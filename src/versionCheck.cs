@@ -21,10 +21,11 @@ namespace SYDARIX
                 Req.KeepAlive = true;
                 Req.UserAgent = "Mozilla/4.0 (compatible; MSIE 7.0; Windows NT 6.1; Trident/4.0; SLCC2; .NET CLR 2.0.50727; .NET CLR 3.5.30729; .NET CLR 3.0.30729; Media Center PC 6.0)";
                 Req.ContentType = "application/x-www-form-urlencoded";
-                StreamReader sr = new StreamReader(((HttpWebResponse)Req.GetResponse()).GetResponseStream(), Ec);
-                string strResult = sr.ReadToEnd();
-                sr.Close();
-                return strResult;
+                using (HttpWebResponse res = (HttpWebResponse)Req.GetResponse())
+                using (StreamReader sr = new StreamReader(res.GetResponseStream(), Ec))
+                {
+                    return sr.ReadToEnd();
+                }
             }
             catch
             {

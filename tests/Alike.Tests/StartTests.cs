@@ -75,29 +75,37 @@ namespace SYDARIX.Tests
             Assert.EndsWith("start %OldFile%\r\ndel %0", bat);
         }
 
-        // J2: the config that the update writes beside the program (MyAddConfig reads it from the exe's folder,
-        // so a small program started from a folder with the built exe and config writes it) stays XML
-        [Fact]
-        public void UpdateConfigGetsTheRedirectInsideRuntime()
+        // J2: the config that the update checks and writes beside the program (MyAddConfig reads it from the exe's
+        // folder, so a small program started from another folder with the built exe and config beside it calls
+        // checkConfig and writeConfig) stays XML, with or without a runtime section before
+        [Theory]
+        [InlineData(true)]
+        [InlineData(false)]
+        public void UpdateConfigGetsTheRedirectInsideRuntime(bool withRuntime)
         {
             string dir = Path.Combine(Path.GetTempPath(), "alike-config-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(dir);
+            Directory.CreateDirectory(Path.Combine(dir, "cwd"));
             string exe = typeof(MyAddConfig).Assembly.Location;
             File.Copy(exe, Path.Combine(dir, "Alike.exe"));
-            File.Copy(exe + ".config", Path.Combine(dir, "Alike.exe.config"));
+            XDocument config = XDocument.Load(exe + ".config");
+            if (!withRuntime)
+            {
+                config.Root.Element("runtime").Remove();
+            }
+            config.Save(Path.Combine(dir, "Alike.exe.config"));
             var options = new CompilerParameters(new[] { "System.dll" }, Path.Combine(dir, "writeConfig.exe")) { GenerateExecutable = true };
             CompilerResults built = new CSharpCodeProvider().CompileAssemblyFromSource(options,
-                "class P { static void Main() { System.Console.Write(System.Type.GetType(\"SYDARIX.MyAddConfig, Alike\").GetMethod(\"writeConfig\").Invoke(null, null)); } }");
+                "class P { static void Main() { var t = System.Type.GetType(\"SYDARIX.MyAddConfig, Alike\"); System.Console.Write(t.GetMethod(\"checkConfig\").Invoke(null, new object[] { \"HtmlAgilityPack\" }) + \" \" + t.GetMethod(\"writeConfig\").Invoke(null, null)); } }");
             Assert.Empty(built.Errors);
-            var psi = new ProcessStartInfo("mono", "writeConfig.exe") { WorkingDirectory = dir, UseShellExecute = false, RedirectStandardOutput = true };
+            var psi = new ProcessStartInfo("mono", Path.Combine(dir, "writeConfig.exe")) { WorkingDirectory = Path.Combine(dir, "cwd"), UseShellExecute = false, RedirectStandardOutput = true };
             using (Process p = Process.Start(psi))
             {
-                Assert.Equal("True", p.StandardOutput.ReadToEnd());
+                Assert.Equal("False True", p.StandardOutput.ReadToEnd());
                 p.WaitForExit();
             }
             XElement runtime = XDocument.Load(Path.Combine(dir, "Alike.exe.config.update")).Root.Element("runtime");
             XNamespace asm = "urn:schemas-microsoft-com:asm.v1";
-            Assert.Equal(2, runtime.Elements(asm + "assemblyBinding").Count());
+            Assert.Equal(withRuntime ? 2 : 1, runtime.Elements(asm + "assemblyBinding").Count());
             Assert.Contains("HtmlAgilityPack", runtime.Elements(asm + "assemblyBinding").Last().ToString());
         }
 
