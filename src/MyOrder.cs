@@ -79,14 +79,15 @@ namespace SYDARIX
 
         /// <summary>
         /// Ten comma-separated fields in the upload file. Line breaks are removed from goods so
-        /// each order stays on one line. unionFlag, divisionRate, remarks, price and estimateFee
-        /// are not written. "#0.##" gives 12.50 as "12.5" and 0 as "0".
+        /// each order stays on one line, and its commas become full-width so the fields stay ten.
+        /// unionFlag, divisionRate, remarks, price and estimateFee are not written. "#0.##" gives
+        /// 12.50 as "12.5" and 0 as "0".
         /// </summary>
         public override string ToString()
         {
             return pid + "," + //0推广位
                    ordertime.ToString("yyyy-MM-dd HH:mm:ss") + "," + //1创建时间
-                   goods.Replace("\n","").Replace("\r","") + "," + //2商品信息
+                   goods.Replace("\n","").Replace("\r","").Replace(",", "，") + "," + //2商品信息
                    orderid + "," + //3订单编号
                    pay.ToString("#0.##") + "," + //4付款
                    commrate.ToString("#0.##") + "," + //5佣金比例

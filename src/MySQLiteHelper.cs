@@ -217,6 +217,7 @@ namespace SYDARIX
         /// </summary>
         public static bool onlyTotalIntegralChange(string account, decimal totalIntegral, decimal firstDivide, decimal secondDivide)
         {
+            bool bRtn = false;
             using (SQLiteConnection conn = getConnection())
             {
                 conn.Open();
@@ -228,10 +229,10 @@ namespace SYDARIX
 
                     getSuperAccount(cmd, account, out Account1, out Account2);
 
-                    if (onlyOneIntegralChange(conn, account, totalIntegral, "TotalIntegral") && !string.IsNullOrEmpty(Account1) && onlyOneIntegralChange(conn, Account1, firstDivide, "FirstDivide") && !string.IsNullOrEmpty(Account2))
+                    if ((bRtn = onlyOneIntegralChange(conn, account, totalIntegral, "TotalIntegral")) && !string.IsNullOrEmpty(Account1) && onlyOneIntegralChange(conn, Account1, firstDivide, "FirstDivide") && !string.IsNullOrEmpty(Account2))
                         onlyOneIntegralChange(conn, Account2, secondDivide, "SecondDivide");
                 }
-                return true;
+                return bRtn;
             }
         }
 
@@ -267,8 +268,8 @@ namespace SYDARIX
                         }
 
                     }
+                    bRtn = true;
                 }
-                bRtn = true;
             }
             catch
             {
@@ -396,7 +397,10 @@ namespace SYDARIX
                                         bRtn = true;
                                 }
                             }
-                            tran.Commit();
+                            if (bRtn)
+                                tran.Commit();
+                            else
+                                tran.Rollback();
                         }
                         catch
                         {

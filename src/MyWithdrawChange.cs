@@ -18,7 +18,7 @@ namespace SYDARIX
         private void button1_Click(object sender, EventArgs e)
         {
             string reason = "";
-            if (string.IsNullOrEmpty(watermarkTextBox1.Text))
+            if (string.IsNullOrWhiteSpace(watermarkTextBox1.Text))
             {
                 reason = "提现失败";
             }

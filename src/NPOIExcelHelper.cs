@@ -3,6 +3,7 @@ using System.Data;
 using System.IO;
 using NPOI.HSSF.UserModel;
 using NPOI.SS.UserModel;
+using NPOI.XSSF.UserModel;
 
 namespace SYDARIX
 {
@@ -35,9 +36,14 @@ namespace SYDARIX
                 using (fs = File.OpenRead(filePath))
                 {
                     step = 1;
-                    // Any path with .xls after its first character, .xlsx included, is opened as a
-                    // 2003 workbook.
-                    if (filePath.IndexOf(".xls") > 0) // 2003版本
+                    // A path with .xlsx after its first character is opened as a 2007 workbook, any
+                    // other path with .xls as a 2003 workbook.
+                    if (filePath.IndexOf(".xlsx") > 0) // 2007版本
+                    {
+                        step = 2;
+                        workbook = new XSSFWorkbook(fs);
+                    }
+                    else if (filePath.IndexOf(".xls") > 0) // 2003版本
                     {
                         step = 2;
                         workbook = new HSSFWorkbook(fs);
@@ -64,10 +70,12 @@ namespace SYDARIX
                             // loop.
                             int rowCount = sheet.LastRowNum;//最后一行的索引
                             step = 8;
-                            if (rowCount >= 0)
+                            // The first row that the sheet holds gives the columns; an empty sheet
+                            // gives an empty table.
+                            if (rowCount >= 0 && sheet.GetRow(sheet.FirstRowNum) != null)
                             {
                                 step = 9;
-                                IRow firstRow = sheet.GetRow(0);//第一行
+                                IRow firstRow = sheet.GetRow(sheet.FirstRowNum);//第一行
                                 step = 10;
                                 // LastCellNum is one past the last cell index of the first row. It
                                 // also caps the columns read from every later row, so wider rows
@@ -78,23 +86,29 @@ namespace SYDARIX
                                 if (isColumnName)
                                 {
                                     step = 12;
-                                    startRow = 1;//如果第一行是列名，则从第二行开始读取
-                                    for (int i = firstRow.FirstCellNum; i < cellCount; ++i)
+                                    startRow = firstRow.RowNum + 1;//如果第一行是列名，则从第二行开始读取
+                                    // One column per cell index from 0, so row values keep their
+                                    // places; a missing header cell gives a column named by DataTable.
+                                    for (int i = 0; i < cellCount; ++i)
                                     {
                                         cell = firstRow.GetCell(i);
                                         if (cell != null)
                                         {
-                                            if (cell.StringCellValue != null)
+                                            if (cell.ToString() != null)
                                             {
                                                 step = 13;
                                                 // DataTable rejects a repeated column name with an
                                                 // exception, which reaches the catch and is
                                                 // rethrown.
-                                                column = new DataColumn(cell.StringCellValue);
+                                                column = new DataColumn(cell.ToString());
                                                 step = 14;
                                                 data.Columns.Add(column);
                                                 step = 15;
                                             }
+                                        }
+                                        else
+                                        {
+                                            data.Columns.Add(new DataColumn());
                                         }
                                     }
                                     step = 16;
@@ -102,7 +116,7 @@ namespace SYDARIX
                                 else
                                 {
                                     step = 17;
-                                    for (int i = firstRow.FirstCellNum; i < cellCount; ++i)
+                                    for (int i = 0; i < cellCount; ++i)
                                     {
                                         // Names follow the cell index, one-based: index 0 gives
                                         // column1.

@@ -12,7 +12,7 @@ namespace SYDARIX.Tests
             {
                 pid = "mm_1_2_3",
                 ordertime = new DateTime(2026, 1, 2, 3, 4, 5),
-                goods = "好\r\n货",
+                goods = "好\r\n货,包邮",
                 orderid = "1001",
                 pay = 12.50m,
                 commrate = 20m,
@@ -21,7 +21,7 @@ namespace SYDARIX.Tests
                 earningtime = null,
                 suborderid = "1001_2"
             };
-            Assert.Equal("mm_1_2_3,2026-01-02 03:04:05,好货,1001,12.5,20,0,3,,1001_2", order.ToString());
+            Assert.Equal("mm_1_2_3,2026-01-02 03:04:05,好货，包邮,1001,12.5,20,0,3,,1001_2", order.ToString());
         }
     }
 }

@@ -36,6 +36,10 @@ namespace SYDARIX.Tests
             dt = MySQLiteHelper.tableSqlSelect("select * from sydarix_fundchange").Tables[0];
             Assert.Equal("+12.5", dt.Rows[0]["ChangeAmount"]);
             Assert.Equal(1L, dt.Rows[0]["FundchangeNumber"]);
+
+            // 一批更新里有一条没改到记录时，整批都不生效
+            Assert.False(MySQLiteHelper.tableUpd(new List<string> { "update sydarix_member set NickName ='小李' where Account ='wxid_schema'", "update sydarix_member set NickName ='小李' where Account ='wxid_none'" }));
+            Assert.Equal("小张", MySQLiteHelper.tableSqlSelect("select NickName from sydarix_member where Account ='wxid_schema'").Tables[0].Rows[0][0]);
         }
 
         [Fact]
