@@ -32,7 +32,7 @@ namespace SYDARIX
         {
           
 
-            string url = string.Format("http://pub.alimama.com/items/search.json?queryType=0&q={0}&toPage={1}&dpyhq=1&sortType=9&perPageSize={2}", keywords, 1, 10);
+            string url = string.Format("http://pub.alimama.com/items/search.json?queryType=0&q={0}&toPage={1}&dpyhq=1&sortType=9&perPageSize={2}", HttpUtility.UrlEncode(keywords, Encoding.UTF8), 1, 10);
             MyHttpRequest hr = new MyHttpRequest();
             hr.SetDefault();
             hr.TimeOut = 10000;
@@ -668,6 +668,8 @@ namespace SYDARIX
 @"                            
 )";
 
+            //只请求淘宝系的链接（短链接、活动页）
+            var tb_host = @"^(?:https?://)?(?:[-\w]+\.)*(?:taobao\.com|tmall\.com|juhuasuan\.com|b1yt\.com|zmnxbc\.com)(?:[:/?#]|$)";
             string outputString = string.Empty;
             string redirecturlHtml = string.Empty;
             string mUrlPath = string.Empty;
@@ -675,7 +677,7 @@ namespace SYDARIX
 
             foreach (Match match in Regex.Matches(res, web_pat))
             {
-                if (match.Success)
+                if (match.Success && !succ)
                 {
                     outputString = match.Groups[0].Value;
                     if ((res.Contains(match.Groups[0].Value)))
@@ -705,7 +707,7 @@ namespace SYDARIX
 
                         }
 
-                        if (outputString.Contains("s.click.taobao.com"))
+                        if (outputString.Contains("s.click.taobao.com") && Regex.IsMatch(outputString, tb_host, RegexOptions.IgnoreCase))
                         {
                             mUrlPath = outputString;
                             if (!mUrlPath.ToLower().StartsWith("http"))
@@ -748,7 +750,7 @@ namespace SYDARIX
                             continue;
 
                         }
-                        else
+                        else if (Regex.IsMatch(outputString, tb_host, RegexOptions.IgnoreCase))
                         {
                             MyHttpRequest hr = new MyHttpRequest();
                             hr.AllowAutoRedirect = true;

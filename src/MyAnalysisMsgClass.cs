@@ -977,7 +977,10 @@ namespace SYDARIX
             if ((!MySQLiteHelper.recordExist("select count(*) from sydarix_member where Account ='" + myWxInfo.wxid.Replace("'", "''") + "'")) && newMember(myWxInfo.wxid, myWxInfo.name, "", out sdr, superAccount))
             {
                 string msgstr = MyUserSettings.User_CMDTishiyu.Find(c => c.id == 18).prompt.Replace("[昵称]", myWxInfo.name).Replace("[一级提成]", MyUserSettings.User_FirstRate.ToString()).Replace("\r\n", "\n");
-                MainForm.wxHelper.SendMsg(superAccount, msgstr);
+                if (!string.IsNullOrEmpty(superAccount))
+                {
+                    MainForm.wxHelper.SendMsg(superAccount, msgstr);
+                }
 
                 MainForm.wxHelper.myWxInfoList.Add(myWxInfo);//添加到已知微信信息中
                 MainForm.wxHelper.myFriends.Add(myWxInfo);

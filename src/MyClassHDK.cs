@@ -23,10 +23,12 @@ namespace SYDARIX
             try
             {
                 WebRequest myReq = WebRequest.Create(HdkUrl + goodsId);
-                WebResponse myResp = myReq.GetResponse();
-                StreamReader sr = new StreamReader(myResp.GetResponseStream(), Encoding.UTF8);
-                string strRes = sr.ReadToEnd();
-                sr.Close();
+                string strRes;
+                using (WebResponse myResp = myReq.GetResponse())
+                using (StreamReader sr = new StreamReader(myResp.GetResponseStream(), Encoding.UTF8))
+                {
+                    strRes = sr.ReadToEnd();
+                }
 
                 // The reply must begin with this exact text. Anything else, or any exception
                 // below, gives an empty key with Coupon untouched.

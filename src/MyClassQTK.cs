@@ -24,10 +24,12 @@ namespace SYDARIX
             try
             {
                 WebRequest myReq = WebRequest.Create(QtkUrl + goodsId);
-                WebResponse myResp = myReq.GetResponse();
-                StreamReader sr = new StreamReader(myResp.GetResponseStream(), Encoding.UTF8);
-                string strRes = sr.ReadToEnd();
-                sr.Close();
+                string strRes;
+                using (WebResponse myResp = myReq.GetResponse())
+                using (StreamReader sr = new StreamReader(myResp.GetResponseStream(), Encoding.UTF8))
+                {
+                    strRes = sr.ReadToEnd();
+                }
 
                 // Only a reply that starts with exactly this success header is read. Any other
                 // text, including the same fields in another order or spacing, counts as no

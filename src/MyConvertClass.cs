@@ -47,7 +47,7 @@ namespace SYDARIX
 		}
 		public static string UnicodeToGB(string text)
 		{
-			MatchCollection matchCollection = Regex.Matches(text, "\\\\u([\\w]{4})");
+			MatchCollection matchCollection = Regex.Matches(text, "\\\\u([0-9a-fA-F]{4})");
 			if (matchCollection != null && matchCollection.Count > 0)
 			{
 				foreach (object obj in matchCollection)
@@ -437,7 +437,7 @@ namespace SYDARIX
 			}
 			catch
 			{
-				result = array;
+				result = null;
 			}
 			finally
 			{
@@ -590,6 +590,11 @@ namespace SYDARIX
 			}
 			catch
 			{
+				throw new KeyNotFoundException(EmojiCode);
+			}
+			if (num < 65536)
+			{
+				return ((char)num).ToString();
 			}
 			byte[] bytes = BitConverter.GetBytes(MyConvertClass.EmojiToUTF16(num, true));
 			return Encoding.Unicode.GetString(bytes);
@@ -776,17 +781,17 @@ namespace SYDARIX
 				byte[] bytes = Encoding.UTF8.GetBytes(string.Concat(new string[]
 				{
 					"account=",
-					account,
+					HttpUtility.UrlEncode(account, Encoding.UTF8),
 					"&goodsid=",
-					goodsid,
+					HttpUtility.UrlEncode(goodsid, Encoding.UTF8),
 					"&tkl=",
-					tkl,
+					HttpUtility.UrlEncode(tkl, Encoding.UTF8),
 					"&remarks=",
-					remarks,
+					HttpUtility.UrlEncode(remarks, Encoding.UTF8),
 					"&imgurl=",
-					imgurl,
+					HttpUtility.UrlEncode(imgurl, Encoding.UTF8),
 					"&title=",
-					title
+					HttpUtility.UrlEncode(title, Encoding.UTF8)
 				}));
 				httpWebRequest.ContentLength = (long)bytes.Length;
 				httpWebRequest.AllowAutoRedirect = false;
@@ -897,7 +902,7 @@ namespace SYDARIX
 			string text = "";
 			if (!url.StartsWith("http://suo.im"))
 			{
-				url = "http://suo.im/api.php?url=" + url;
+				url = "http://suo.im/api.php?url=" + HttpUtility.UrlEncode(url, Encoding.UTF8);
 			}
 			try
 			{
@@ -1432,7 +1437,7 @@ namespace SYDARIX
 			{
 				IFormatter formatter = new BinaryFormatter();
 				formatter.Serialize(memoryStream, obj);
-				buffer = memoryStream.GetBuffer();
+				buffer = memoryStream.ToArray();
 			}
 			return buffer;
 		}

@@ -105,7 +105,7 @@ namespace SYDARIX
         {
             num = 0;
             // Returns false with num at 0 when the reply is not a plain integer.
-            string url = "http://203.0.113.10:8080/taoKL/a/goodsInfo/getGoodsCount?title=" + title;
+            string url = "http://203.0.113.10:8080/taoKL/a/goodsInfo/getGoodsCount?title=" + System.Web.HttpUtility.UrlEncode(title, System.Text.Encoding.UTF8);
             MyHttpHelper http = new MyHttpHelper();
             string res = http.httpRequest(url, 0);
 

@@ -104,7 +104,7 @@ namespace SYDARIX
         {
             MyHttpRequest http = new MyHttpRequest();
             http.Method = "POST";
-            string postdata = "url=" + HttpUtility.UrlEncode(url, Encoding.UTF8) + "&logo=" + logo + "&title=" + title.TrimStart('@');
+            string postdata = "url=" + HttpUtility.UrlEncode(url, Encoding.UTF8) + "&logo=" + HttpUtility.UrlEncode(logo, Encoding.UTF8) + "&title=" + HttpUtility.UrlEncode(title.TrimStart('@'), Encoding.UTF8);
             http.PostData = System.Text.Encoding.UTF8.GetBytes(postdata);
             string url_api = "http://kl.00o.cn/index.php";
             string returnData = http.HttpRequest(url_api, null);

@@ -25,7 +25,7 @@ import time
 import traceback
 from datetime import date, datetime, timedelta
 from http.server import BaseHTTPRequestHandler, ThreadingHTTPServer
-from urllib.parse import parse_qsl, quote, unquote_plus, urlsplit
+from urllib.parse import parse_qsl, quote, urlsplit
 
 HERE = os.path.dirname(os.path.abspath(__file__))
 DATA = os.path.join(HERE, 'data')
@@ -103,15 +103,8 @@ def first_values(qs):
 
 
 def param_url(req, name='url'):
-    """The long URL given as the last query parameter. Callers either encode it (then it ends at
-    the next '&') or append it raw (suo.im: then it runs to the end of the query)."""
-    m = re.search(r'(?:^|&)' + name + '=', req.raw_query)
-    if not m:
-        return ''
-    rest = req.raw_query[m.end():]
-    if re.match(r'https?://', rest):
-        return rest
-    return unquote_plus(rest.split('&', 1)[0], encoding='utf-8', errors='replace')
+    """The long URL, given encoded as a query parameter."""
+    return req.query.get(name, '')
 
 
 def text_reply(status, text, ctype='text/plain; charset=utf-8'):
@@ -254,10 +247,7 @@ GOODS_KEYS = ('account', 'goodsid', 'tkl', 'remarks', 'imgurl', 'title')
 def h_goodspage(req):
     path = req.path.lower()
     if path == '/getdata.ashx' and req.method == 'POST':
-        # body is "account=..&goodsid=..&tkl=..&remarks=..&imgurl=..&title=.." with raw values
-        m = re.match(r'account=(.*?)&goodsid=(.*?)&tkl=(.*?)&remarks=(.*?)&imgurl=(.*?)&title=(.*)$',
-                     req.text(), re.S)
-        goods = dict(zip(GOODS_KEYS, m.groups())) if m else dict((k, req.form.get(k, '')) for k in GOODS_KEYS)
+        goods = dict((k, req.form.get(k, '')) for k in GOODS_KEYS)
         if not goods['account'] or not goods['goodsid']:
             return text_reply(200, '0002')
         goods['time'] = datetime.now().strftime('%Y-%m-%d %H:%M:%S')

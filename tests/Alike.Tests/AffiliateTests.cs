@@ -1,5 +1,6 @@
 using System;
 using System.Net;
+using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading;
 using Xunit;
@@ -70,6 +71,7 @@ namespace SYDARIX.Tests
         [Theory]
         [InlineData("查 夏季新款雪纺连衣裙", "★ 领券后：89元\n★ 预计返：14.56 积分")]
         [InlineData("看看这个 https://item.taobao.com/item.htm?id=560000000104", "★下单获得：【8.06】积分。")]
+        [InlineData("看看这个 https://item.taobao.com/item.htm?id=560000000104 更多好物在 www.example.com", "★下单获得：【8.06】积分。")]
         [InlineData("【无线蓝牙耳机】￥TbEarbud102￥ 复制这条信息打开手机淘宝", "★下单获得：【9.67】积分。")]
         [InlineData("€Dress88€", "★下单获得：【14.56】积分。")]
         [InlineData("https://item.jd.com/100012345601.html", "★下单获得：【2.81】积分。")]
@@ -116,6 +118,17 @@ namespace SYDARIX.Tests
             string target = TklTarget(reply);
             Assert.Contains("id=560000000104", target);
             Assert.Contains("pid=" + Pid, target);
+        }
+
+        [Fact]
+        public void GoodsPageKeepsTheTitleAndTheLinkWhole()
+        {
+            // as getGoodsHigh posts it: a title with a plus sign, a coupon link with its own parameters
+            string link = "https://uland.taobao.com/coupon/edetail?activityId=a1030000000000000000000000000003&itemId=560000000103&pid=" + Pid;
+            string url = MyConvertClass.GetGoodsUrl(Sender, "560000000103", "《TbTshirt103《", link, "http://img.alicdn.com/imgextra/i3/560000000103.jpg", "纯棉短袖T恤+短裤男宽松套装");
+
+            string page = new WebClient { Encoding = Encoding.UTF8 }.DownloadString(url);
+            Assert.Contains("<h3>纯棉短袖T恤+短裤男宽松套装</h3><p>" + WebUtility.HtmlEncode(link) + "</p>", page);
         }
 
         [Theory]

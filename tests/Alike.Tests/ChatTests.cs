@@ -199,6 +199,7 @@ namespace SYDARIX.Tests
         // J6: a short keyword gets the website reply with the inside goods count, a long one needs the Alimama login
         [Theory]
         [InlineData("查 连衣裙", "", "款连衣裙,下单地址：http")]
+        [InlineData("查 T恤+短裤", "", "找到1款T恤+短裤,下单地址：http")]
         [InlineData("买 连衣裙", "[昵称]搜[链接外关键词]:[链接开始]http://so.example/?q=[链接内关键词][链接结束]", "张三搜连衣裙:http")]
         [InlineData("找 夏季新款雪纺连衣裙女中长款", "", NoLogin)]
         public void KeywordSearch(string text, string websiteReply, string expected)
