@@ -94,17 +94,14 @@ namespace SYDARIX
                                         cell = firstRow.GetCell(i);
                                         if (cell != null)
                                         {
-                                            if (cell.ToString() != null)
-                                            {
-                                                step = 13;
-                                                // DataTable rejects a repeated column name with an
-                                                // exception, which reaches the catch and is
-                                                // rethrown.
-                                                column = new DataColumn(cell.ToString());
-                                                step = 14;
-                                                data.Columns.Add(column);
-                                                step = 15;
-                                            }
+                                            step = 13;
+                                            // DataTable rejects a repeated column name with an
+                                            // exception, which reaches the catch and is
+                                            // rethrown.
+                                            column = new DataColumn(cell.ToString());
+                                            step = 14;
+                                            data.Columns.Add(column);
+                                            step = 15;
                                         }
                                         else
                                         {
