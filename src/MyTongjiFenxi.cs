@@ -22,8 +22,7 @@ namespace SYDARIX
             {
                 return 0;
             }
-            double yugushouyi = MySQLiteHelper.sumColumn("select sum(comm) from sydarix_order where AliNic in(" + AliNic + ") and payStatus = 3 and date(earningtime)='" + riqi + "'");
-            return yugushouyi;
+            return MySQLiteHelper.sumColumn("select sum(comm) from sydarix_order where AliNic in(" + AliNic + ") and payStatus = 3 and date(earningtime)='" + riqi + "'");
         }
 
         public static EndRecord tianEndRecord(int i, string AliNic1, string AliNic2)
@@ -59,8 +58,7 @@ namespace SYDARIX
             {
                 return 0;
             }
-            double yueyugushouyi = MySQLiteHelper.sumColumn("select sum(comm) from sydarix_order where AliNic in (" + AliNic + ") and payStatus = 3 and substr(date(earningtime),1,7)='" + riqi + "'");
-            return yueyugushouyi;
+            return MySQLiteHelper.sumColumn("select sum(comm) from sydarix_order where AliNic in (" + AliNic + ") and payStatus = 3 and substr(date(earningtime),1,7)='" + riqi + "'");
         }
 
         /// <summary>
@@ -80,8 +78,7 @@ namespace SYDARIX
             {
                 return 0;
             }
-            double yugushouyi = MySQLiteHelper.sumColumn("select sum(bindcomm)+sum(firstcomm)+sum(secondcomm) from sydarix_order where AliNic in (" + AliNic + ") and IsEnd = 1 and date(endtime)='" + riqi + "'");
-            return yugushouyi;
+            return MySQLiteHelper.sumColumn("select sum(bindcomm)+sum(firstcomm)+sum(secondcomm) from sydarix_order where AliNic in (" + AliNic + ") and IsEnd = 1 and date(endtime)='" + riqi + "'");
         }
 
         /// <summary>
@@ -101,8 +98,7 @@ namespace SYDARIX
             {
                 return 0;
             }
-            double yueyugushouyi = MySQLiteHelper.sumColumn("select sum(bindcomm)+sum(firstcomm)+sum(secondcomm) from sydarix_order where AliNic in (" + AliNic + ") and IsEnd = 1 and substr(date(endtime),1,7)='" + riqi + "'");
-            return yueyugushouyi;
+            return MySQLiteHelper.sumColumn("select sum(bindcomm)+sum(firstcomm)+sum(secondcomm) from sydarix_order where AliNic in (" + AliNic + ") and IsEnd = 1 and substr(date(endtime),1,7)='" + riqi + "'");
         }
 
         private static string getAliNic(string AliNic1, string AliNic2)
@@ -133,19 +129,19 @@ namespace SYDARIX
         #region 大总管接口数据获取
         public static Lord_commission getLordCommission(string headname)
         {
-            bool flag = false;
-            Lord_commission AA = new Lord_commission();
-            AA.yesterdaySeparate="0";AA.lastMonthSeparate="0"; AA.thisMonthSeparate="0";
+            bool parsed = false;
+            Lord_commission commission = new Lord_commission();
+            commission.yesterdaySeparate="0";commission.lastMonthSeparate="0"; commission.thisMonthSeparate="0";
             string indexURL = MyDefaultData.Def_BaseURL + "query/count?headAccount=" + headname;
             MyHttpRequest http = new MyHttpRequest();
-            HeadCount.CountData countdata = JsonFormat.Str_To_Class<HeadCount.CountData>(http.HttpRequest(indexURL, null), out flag);
-            if (flag)
+            HeadCount.CountData countdata = JsonFormat.Str_To_Class<HeadCount.CountData>(http.HttpRequest(indexURL, null), out parsed);
+            if (parsed)
             {
-                AA.yesterdaySeparate = countdata.Data.YesterdaySeparate;
-                AA.lastMonthSeparate = countdata.Data.LastMonthSeparate;
-                AA.thisMonthSeparate = countdata.Data.ThisMonthSeparate;
+                commission.yesterdaySeparate = countdata.Data.YesterdaySeparate;
+                commission.lastMonthSeparate = countdata.Data.LastMonthSeparate;
+                commission.thisMonthSeparate = countdata.Data.ThisMonthSeparate;
             }
-            return AA;
+            return commission;
         }
         #endregion
     }
