@@ -1,7 +1,7 @@
 /*
  * Writes a withdrawal list to a file the user picks, as tab-separated text under a .xls name. The
  * header row always comes from the grid's column headers. The data rows come either from the grid
- * cells or, when formDB is true, from database rows. The output is plain text in the system's
+ * cells or, when fromDB is true, from database rows. The output is plain text in the system's
  * default ANSI code page, with one line per row, not a binary workbook.
  */
 using System;
@@ -21,11 +21,11 @@ namespace SYDARIX
 
         /// <summary>
         /// dgv is needed in both modes because it always supplies the header row, and drc must be
-        /// non-null when formDB is true. In database mode each line gets a leading running number
+        /// non-null when fromDB is true. In database mode each line gets a leading running number
         /// and an extra field after column 6. A 14-item row therefore becomes 16 tab-separated
         /// fields; at least 14 items are needed for column 13 to be read.
         /// </summary>
-        public static void DataGridViewToExcel(DataGridView dgv,System.Data.DataRowCollection drc = null,bool formDB=false)
+        public static void DataGridViewToExcel(DataGridView dgv,System.Data.DataRowCollection drc = null,bool fromDB=false)
         {
             SaveFileDialog fileDialog = new SaveFileDialog();
             fileDialog.Filter = "Execl files (*.xls)|*.xls";
@@ -62,7 +62,7 @@ namespace SYDARIX
                         str += dgv.Columns[i].HeaderText;
                     }
                     sw.WriteLine(str);
-                    if (formDB)
+                    if (fromDB)
                     {
                         //写内容  
                         int rowNumber = 1;
@@ -87,7 +87,7 @@ namespace SYDARIX
                                 // columns in their places.
                                 if (Convert.IsDBNull(drc[j][g]))
                                 {
-                                    tempStr += "" ?? "";
+                                    tempStr += "";
                                 }
                                 else if (g == 9)
                                 {
@@ -137,7 +137,7 @@ namespace SYDARIX
                                 // row's null cells come out as a line of empty fields.
                                 if (dgv.Rows[j].Cells[i].Value == null)
                                 {
-                                    tempStr += "" ?? "";
+                                    tempStr += "";
                                 }
                                 else
                                 {
