@@ -112,7 +112,7 @@ namespace SYDARIX
         /// </summary>
         public static bool recordExist(string cmdStr)
         {
-            bool i = false;
+            bool exists = false;
             using (SQLiteConnection conn = getConnection())
             {
                 conn.Open();
@@ -122,7 +122,7 @@ namespace SYDARIX
                     {
                         object simplyObj = command.ExecuteScalar();
                         if (!Convert.IsDBNull(simplyObj) && simplyObj != null && Convert.ToInt32(simplyObj) == 1)
-                            i = true;
+                            exists = true;
                     }
                     catch
                     {
@@ -131,12 +131,12 @@ namespace SYDARIX
                 }
 
             }
-            return i;
+            return exists;
         }
 
         public static bool countExist(string cmdStr)
         {
-            bool i = false;
+            bool exists = false;
             using (SQLiteConnection conn = getConnection())
             {
                 conn.Open();
@@ -146,7 +146,7 @@ namespace SYDARIX
                     {
                         object simplyObj = command.ExecuteScalar();
                         if (!Convert.IsDBNull(simplyObj) && simplyObj != null && Convert.ToInt32(simplyObj) != 0)
-                            i = true;
+                            exists = true;
                     }
                     catch
                     {
@@ -155,7 +155,7 @@ namespace SYDARIX
                 }
 
             }
-            return i;
+            return exists;
         }
 
         /// <summary>
@@ -163,7 +163,7 @@ namespace SYDARIX
         /// </summary>
         public static Double sumColumn(string cmdStr)
         {
-            Double i = -1;
+            Double sum = -1;
             using (SQLiteConnection conn = getConnection())
             {
                 conn.Open();
@@ -172,7 +172,7 @@ namespace SYDARIX
                     try
                     {
                         object simplyObj = command.ExecuteScalar();
-                        i = Convert.IsDBNull(simplyObj) || simplyObj == null ? 0 : Convert.ToDouble(simplyObj);
+                        sum = Convert.IsDBNull(simplyObj) || simplyObj == null ? 0 : Convert.ToDouble(simplyObj);
                     }
                     catch
                     {
@@ -180,12 +180,12 @@ namespace SYDARIX
                     }
                 }
             }
-            return i;
+            return sum;
         }
 
         public static Double sumColumn(string cmdStr, out int count)
         {
-            Double i = -1;
+            Double sum = -1;
             count = 0;
             using (SQLiteConnection conn = getConnection())
             {
@@ -197,7 +197,7 @@ namespace SYDARIX
                         using (SQLiteDataReader reader = command.ExecuteReader(CommandBehavior.CloseConnection))
                         {
                             reader.Read();
-                            i = Convert.IsDBNull(reader[0]) ? 0 : Convert.ToDouble(reader[0]);
+                            sum = Convert.IsDBNull(reader[0]) ? 0 : Convert.ToDouble(reader[0]);
                             count = Convert.IsDBNull(reader[1]) ? 0 : Convert.ToInt32(reader[1]);
                         }
                     }
@@ -207,7 +207,7 @@ namespace SYDARIX
                     }
                 }
             }
-            return i;
+            return sum;
         }
         #endregion
 
@@ -262,8 +262,8 @@ namespace SYDARIX
                         }
                         if (Integral != 0)
                         {
-                            decimal SignTotal = Convert.ToDecimal(dr[IntegralName]) + Integral;
-                            command.CommandText = "update sydarix_member set " + IntegralName + " = " + (SignTotal) + " where Account = @Account";
+                            decimal newIntegral = Convert.ToDecimal(dr[IntegralName]) + Integral;
+                            command.CommandText = "update sydarix_member set " + IntegralName + " = " + (newIntegral) + " where Account = @Account";
                             command.ExecuteNonQuery();
                         }
 
@@ -795,9 +795,9 @@ namespace SYDARIX
         {
             lock (lockObject)
             {
-                string strSqlLocal = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
-                string strCmdSelect = "select * from sydarix_BindRecord where Status = 0 and AddTime < datetime('" + strSqlLocal + "', '-" + MyUserSettings.User_BindQueueTimeOut + " minute')";
-                string strCmdDelete = "delete   from sydarix_BindRecord where Status = 1 and AddTime < datetime('" + strSqlLocal + "', '-" + MyUserSettings.User_BindQueueTimeOut + " minute')";
+                string strNow = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
+                string strCmdSelect = "select * from sydarix_BindRecord where Status = 0 and AddTime < datetime('" + strNow + "', '-" + MyUserSettings.User_BindQueueTimeOut + " minute')";
+                string strCmdDelete = "delete   from sydarix_BindRecord where Status = 1 and AddTime < datetime('" + strNow + "', '-" + MyUserSettings.User_BindQueueTimeOut + " minute')";
 
                 DataSet ds = new DataSet();
                 using (SQLiteConnection conn = getConnection())
@@ -814,7 +814,6 @@ namespace SYDARIX
                                 foreach (DataRow dr in ds.Tables[0].Rows)
                                 {
                                     string strOid = "";
-                                    string strWxid = "";
                                     string strRoom = "";
                                     string strName = "";
                                     strOid = dr["Orderid"].ToString();
@@ -1418,47 +1417,47 @@ namespace SYDARIX
                     conn.Open();
                     using (SQLiteCommand command = new SQLiteCommand(conn))
                     {
-                        foreach (MyOrder dt in dataList)
+                        foreach (MyOrder order in dataList)
                         {
                             int eFlg = 0;
                             try
                             {
                                 #region 订单更新功能
 
-                                SQLiteDataAdapter adapter = new SQLiteDataAdapter("select * from sydarix_order where orderid='" + dt.orderid + "' and suborderid ='" + dt.suborderid + "'", conn);
+                                SQLiteDataAdapter adapter = new SQLiteDataAdapter("select * from sydarix_order where orderid='" + order.orderid + "' and suborderid ='" + order.suborderid + "'", conn);
                                 DataSet ds = new DataSet();
                                 adapter.Fill(ds, "sydarix_order");
 
                                 if (ds == null || ds.Tables.Count == 0 || ds.Tables[0].Rows.Count == 0)
                                 {
-                                    switch (dt.payStatus)
+                                    switch (order.payStatus)
                                     {
                                         case 0:
                                             eFlg = 101;
-                                            orderInsert(command, dt, AliNic, 0);
+                                            orderInsert(command, order, AliNic, 0);
                                             break;
                                         case 1:
                                             eFlg = 1;
-                                            orderInsert(command, dt, AliNic, 0);
+                                            orderInsert(command, order, AliNic, 0);
                                             break;
                                         case 2:
                                             eFlg = 2;
-                                            orderInsert(command, dt, AliNic, 0);
+                                            orderInsert(command, order, AliNic, 0);
                                             break;
                                         case 3:
                                             eFlg = 3;
-                                            orderInsert(command, dt, AliNic, 0);
+                                            orderInsert(command, order, AliNic, 0);
                                             break;
                                         case 4:
                                             eFlg = 4;
                                             break;
                                         case 5:
                                             eFlg = 5;
-                                            orderInsert(command, dt, AliNic, 1);
+                                            orderInsert(command, order, AliNic, 1);
                                             break;
                                         case 6:
                                             eFlg = 6;
-                                            orderInsert(command, dt, AliNic, 1);
+                                            orderInsert(command, order, AliNic, 1);
                                             break;
                                     }
                                 }
@@ -1468,7 +1467,7 @@ namespace SYDARIX
                                     {
                                         case 0:
                                             DataRow updRow = null;
-                                            switch (dt.payStatus)
+                                            switch (order.payStatus)
                                             {
                                                 case 0:
                                                     eFlg = 102;
@@ -1476,20 +1475,20 @@ namespace SYDARIX
                                                 case 1:
                                                     eFlg = 103;
                                                     updRow = ds.Tables[0].Rows[0];
-                                                    updateComm(command, dt, ref updRow);
+                                                    updateComm(command, order, ref updRow);
                                                     break;
                                                 case 2:
                                                     eFlg = 104;
                                                     updRow = ds.Tables[0].Rows[0];
-                                                    updateComm(command, dt, ref updRow);
-                                                    command.CommandText = "update sydarix_order set payStatus = 2  where orderid='" + dt.orderid + "' and suborderid ='" + dt.suborderid + "'";
+                                                    updateComm(command, order, ref updRow);
+                                                    command.CommandText = "update sydarix_order set payStatus = 2  where orderid='" + order.orderid + "' and suborderid ='" + order.suborderid + "'";
                                                     command.ExecuteNonQuery();
                                                     break;
                                                 case 3:
                                                     eFlg = 105;
                                                     updRow = ds.Tables[0].Rows[0];
-                                                    updateComm(command, dt, ref updRow);
-                                                    orderUpdate(command, updRow, 3, Convert.ToDateTime(dt.earningtime).ToString("yyyy-MM-dd HH:mm:ss"));
+                                                    updateComm(command, order, ref updRow);
+                                                    orderUpdate(command, updRow, 3, Convert.ToDateTime(order.earningtime).ToString("yyyy-MM-dd HH:mm:ss"));
                                                     break;
                                                 case 4:
                                                     eFlg = 106;
@@ -1504,7 +1503,7 @@ namespace SYDARIX
                                             }
                                             break;
                                         case 1:
-                                            switch (dt.payStatus)
+                                            switch (order.payStatus)
                                             {
                                                 case 0:
                                                     eFlg = 109;
@@ -1514,12 +1513,12 @@ namespace SYDARIX
                                                     break;
                                                 case 2:
                                                     eFlg = 8;
-                                                    command.CommandText = "update sydarix_order set payStatus = 2  where orderid='" + dt.orderid + "' and suborderid ='" + dt.suborderid + "'";
+                                                    command.CommandText = "update sydarix_order set payStatus = 2  where orderid='" + order.orderid + "' and suborderid ='" + order.suborderid + "'";
                                                     command.ExecuteNonQuery();
                                                     break;
                                                 case 3:
                                                     eFlg = 9;
-                                                    orderUpdate(command, ds.Tables[0].Rows[0], 3, Convert.ToDateTime(dt.earningtime).ToString("yyyy-MM-dd HH:mm:ss"));
+                                                    orderUpdate(command, ds.Tables[0].Rows[0], 3, Convert.ToDateTime(order.earningtime).ToString("yyyy-MM-dd HH:mm:ss"));
                                                     break;
                                                 case 4:
                                                     eFlg = 10;
@@ -1534,7 +1533,7 @@ namespace SYDARIX
                                             }
                                             break;
                                         case 2:
-                                            switch (dt.payStatus)
+                                            switch (order.payStatus)
                                             {
                                                 case 0:
                                                     eFlg = 110;
@@ -1547,7 +1546,7 @@ namespace SYDARIX
                                                     break;
                                                 case 3:
                                                     eFlg = 15;
-                                                    orderUpdate(command, ds.Tables[0].Rows[0], 3, Convert.ToDateTime(dt.earningtime).ToString("yyyy-MM-dd HH:mm:ss"));
+                                                    orderUpdate(command, ds.Tables[0].Rows[0], 3, Convert.ToDateTime(order.earningtime).ToString("yyyy-MM-dd HH:mm:ss"));
                                                     break;
                                                 case 4:
                                                     eFlg = 16;
@@ -1562,7 +1561,7 @@ namespace SYDARIX
                                             }
                                             break;
                                         case 3:
-                                            switch (dt.payStatus)
+                                            switch (order.payStatus)
                                             {
                                                 case 0:
                                                     eFlg = 111;
@@ -1575,24 +1574,24 @@ namespace SYDARIX
                                                     break;
                                                 case 3:
                                                     eFlg = 21;
-                                                    DateTime d1 = Convert.ToDateTime("2017-11-17 12:14");
-                                                    DateTime d2 = Convert.ToDateTime("2017-11-19 13:56");
+                                                    DateTime windowStart = Convert.ToDateTime("2017-11-17 12:14");
+                                                    DateTime windowEnd = Convert.ToDateTime("2017-11-19 13:56");
                                                     if (!MyUserSettings.User_BindCompIsSettle && 
                                                         Convert.ToInt32(ds.Tables[0].Rows[0]["isend"]) == 1 && 
                                                         Convert.ToInt32(ds.Tables[0].Rows[0]["doStatus"]) == 0 && 
                                                         !string.IsNullOrEmpty(ds.Tables[0].Rows[0]["bindid"].ToString()) && 
-                                                        Convert.ToDateTime(ds.Tables[0].Rows[0]["endtime"]) > d1 && 
-                                                        Convert.ToDateTime(ds.Tables[0].Rows[0]["endtime"]) < d2)
+                                                        Convert.ToDateTime(ds.Tables[0].Rows[0]["endtime"]) > windowStart && 
+                                                        Convert.ToDateTime(ds.Tables[0].Rows[0]["endtime"]) < windowEnd)
                                                     {
                                                         if ((DateTime.Now - Convert.ToDateTime(ds.Tables[0].Rows[0]["earningtime"])).Days < Convert.ToInt32(ds.Tables[0].Rows[0]["FrozenDays"]))
                                                         {
-                                                            command.CommandText = "update sydarix_order set IsEnd = 0,endtime = null where orderid='" + dt.orderid + "' and suborderid ='" + dt.suborderid + "'";
+                                                            command.CommandText = "update sydarix_order set IsEnd = 0,endtime = null where orderid='" + order.orderid + "' and suborderid ='" + order.suborderid + "'";
                                                             command.ExecuteNonQuery();                                                       
                                                         }
                                                         else
                                                         {
-                                                            setParameter(command, "@Orderid", dt.orderid);
-                                                            setParameter(command, "@Suborderid", dt.suborderid);
+                                                            setParameter(command, "@Orderid", order.orderid);
+                                                            setParameter(command, "@Suborderid", order.suborderid);
                                                             setParameter(command, "@Bindid", ds.Tables[0].Rows[0]["bindid"].ToString());
                                                             command.CommandText = "update sydarix_order set IsEnd = 0,endtime = null where orderid = @Orderid and suborderid = @Suborderid "+
                                                                 "and not exists (select * from sydarix_fundchange where Account = @Bindid and LogDetails like '%' || @Orderid || '%')";
@@ -1600,18 +1599,18 @@ namespace SYDARIX
                                                         }
                                                     }
 
-                                                    orderUpdate(command, ds.Tables[0].Rows[0], -1, Convert.ToDateTime(dt.earningtime).ToString("yyyy-MM-dd HH:mm:ss"));
+                                                    orderUpdate(command, ds.Tables[0].Rows[0], -1, Convert.ToDateTime(order.earningtime).ToString("yyyy-MM-dd HH:mm:ss"));
                                                     break;
                                                 case 4:
                                                     eFlg = 22;
                                                     break;
                                                 case 5:
                                                     eFlg = 23;
-                                                    orderUpdate(command, ds.Tables[0].Rows[0], 5, Convert.ToDateTime(dt.earningtime).ToString("yyyy-MM-dd HH:mm:ss"));
+                                                    orderUpdate(command, ds.Tables[0].Rows[0], 5, Convert.ToDateTime(order.earningtime).ToString("yyyy-MM-dd HH:mm:ss"));
                                                     break;
                                                 case 6:
                                                     eFlg = 24;
-                                                    orderUpdate(command, ds.Tables[0].Rows[0], 6, Convert.ToDateTime(dt.earningtime).ToString("yyyy-MM-dd HH:mm:ss"));
+                                                    orderUpdate(command, ds.Tables[0].Rows[0], 6, Convert.ToDateTime(order.earningtime).ToString("yyyy-MM-dd HH:mm:ss"));
                                                     break;
                                             }
                                             break;
@@ -1633,12 +1632,12 @@ namespace SYDARIX
                             {
                                 if (eFlg == 0 && ex.Message.Contains("该字符串未被识别为有效的 DateTime"))
                                 {
-                                    command.CommandText = "update sydarix_order set endtime = null where orderid='" + dt.orderid + "' and suborderid ='" + dt.suborderid + "'";
+                                    command.CommandText = "update sydarix_order set endtime = null where orderid='" + order.orderid + "' and suborderid ='" + order.suborderid + "'";
                                     command.ExecuteNonQuery();
                                 }
                                 else
                                 {
-                                    MainForm._DisLog("订单同步异常(" + eFlg + ")，订单详情：" + dt.ToString() + "\r\n异常信息：" + ex.Message);
+                                    MainForm._DisLog("订单同步异常(" + eFlg + ")，订单详情：" + order.ToString() + "\r\n异常信息：" + ex.Message);
                                 }
                             }
                         }
@@ -1670,15 +1669,15 @@ namespace SYDARIX
         {
             if (!string.IsNullOrEmpty(dtr["bindid"].ToString()))
             {
-                DataSet ds1 = new DataSet();
+                DataSet ds = new DataSet();
                 SQLiteDataAdapter adapter = new SQLiteDataAdapter("select * from sydarix_member where Account = @Account", conn);
                 adapter.SelectCommand.Parameters.AddWithValue("@Account", dtr["bindid"].ToString());
-                adapter.Fill(ds1, "sydarix_member");
-                if (ds1 != null || ds1.Tables.Count != 0 || ds1.Tables[0].Rows.Count != 0)
+                adapter.Fill(ds, "sydarix_member");
+                if (ds != null || ds.Tables.Count != 0 || ds.Tables[0].Rows.Count != 0)
                 {
                     string Msg = MyUserSettings.User_OrderTishiyu.Find(p=> { return p.id == 8; }).prompt;
                     Msg = Msg.Replace("[订单号]", dtr["orderid"].ToString()).Replace("\r\n", "\n");
-                    sendMsg(ds1.Tables[0].Rows[0]["Account"].ToString(), ds1.Tables[0].Rows[0]["RoomID"].ToString(), Msg);
+                    sendMsg(ds.Tables[0].Rows[0]["Account"].ToString(), ds.Tables[0].Rows[0]["RoomID"].ToString(), Msg);
                 }
             }
         }
@@ -1723,7 +1722,7 @@ namespace SYDARIX
                 frozendays = MyUserSettings.User_FrozenDays;
                 
 
-            int roomisnull = 0;
+            int isEnd = 0;
             string strBindid = "",
                    strBindroom = "";
             
@@ -1773,7 +1772,7 @@ namespace SYDARIX
             setParameter(command, "@BindRoom", strBindroom);
             command.CommandText = "insert into sydarix_order values ('" + AliNic + "','" + t.pid + "','" + t.ordertime.ToString("yyyy-MM-dd HH:mm:ss") + "','" + t.goods.Replace("'", "''") + "','" + t.orderid + "'," + t.goodscount + "," + pay + "," + t.commrate + "," + comm + "," + t.payStatus + ",0," +
                                   (!t.earningtime.HasValue ? "null" : "'" + t.earningtime.Value.ToString("yyyy-MM-dd HH:mm:ss") + "'") + ",'" + t.suborderid.Trim() + "',@Bindid,@BindRoom," +
-                                  bindrate + "," + bindcomm + "," + firstrate + "," + firstcomm + "," + secondrate + "," + secondcomm + "," + frozendays + "," + IsRefund + "," + roomisnull + ",null,'" + (string.IsNullOrEmpty(t.remarks) ? "" : t.remarks.Replace("'", "''")) + "'," + t.unionFlag + "," + t.divisionRate + ")";
+                                  bindrate + "," + bindcomm + "," + firstrate + "," + firstcomm + "," + secondrate + "," + secondcomm + "," + frozendays + "," + IsRefund + "," + isEnd + ",null,'" + (string.IsNullOrEmpty(t.remarks) ? "" : t.remarks.Replace("'", "''")) + "'," + t.unionFlag + "," + t.divisionRate + ")";
             command.ExecuteNonQuery();
             //订单提醒
             if (!string.IsNullOrEmpty(strBindid))
@@ -1801,11 +1800,11 @@ namespace SYDARIX
         /// <summary>
         /// 积分变动（按比例计算）
         /// </summary>
-        private static bool IntegralChange(SQLiteCommand command, DataRow dr, decimal money, string DivideName, out decimal i, out decimal i1, out decimal i2)
+        private static bool IntegralChange(SQLiteCommand command, DataRow dr, decimal money, string DivideName, out decimal newResidualIntegral, out decimal newFirstDivide, out decimal newSecondDivide)
         {
-            i = 0;
-            i1 = 0;
-            i2 = 0;
+            newResidualIntegral = 0;
+            newFirstDivide = 0;
+            newSecondDivide = 0;
             if (money == 0)
                 return false;
             if (Convert.ToInt32(dr["IntegralRate"]) == MyUserSettings.User_IntegralRate)
@@ -1813,14 +1812,14 @@ namespace SYDARIX
                 decimal Amount = MyConvertClass.mTOi(money, -1);
                 if (Amount < 0 && Convert.ToDecimal(dr["ResidualIntegral"]) + Amount < 0)
                     return false;
-                i = Convert.ToDecimal(dr["ResidualIntegral"]) + Amount;
-                i1 = Convert.ToDecimal(dr["FirstDivide"]);
-                i2 = Convert.ToDecimal(dr["SecondDivide"]);                  
+                newResidualIntegral = Convert.ToDecimal(dr["ResidualIntegral"]) + Amount;
+                newFirstDivide = Convert.ToDecimal(dr["FirstDivide"]);
+                newSecondDivide = Convert.ToDecimal(dr["SecondDivide"]);                  
 
                 Amount = (Convert.ToDecimal(dr[DivideName])) + Amount;               
 
            
-                command.CommandText = "update sydarix_member set ResidualIntegral = " + i + "," + DivideName + " = " + (Amount) + " where Account=@Account";
+                command.CommandText = "update sydarix_member set ResidualIntegral = " + newResidualIntegral + "," + DivideName + " = " + (Amount) + " where Account=@Account";
             }
             else
             {
@@ -1849,9 +1848,9 @@ namespace SYDARIX
 
                 command.CommandText = "update sydarix_member set IntegralRate = " + MyUserSettings.User_IntegralRate + ",ResidualIntegral = " + ResidualIntegral + ",FirstDivide = " + firstdivide + ",SecondDivide = " + seconddivide + ",TotalIntegral = " + totalintegral +
                                       ",Historical = " + historical + ",Freeze = " + freeze + ",SignTotal =" + SignTotal + "  where Account=@Account";
-                i = ResidualIntegral;
-                i1 = firstdivide;
-                i2 = seconddivide;
+                newResidualIntegral = ResidualIntegral;
+                newFirstDivide = firstdivide;
+                newSecondDivide = seconddivide;
             }
 
             setParameter(command, "@Account", dr["Account"].ToString());
@@ -1861,7 +1860,7 @@ namespace SYDARIX
         /// <summary>
         /// 订单分配
         /// </summary>
-        private static void orderAllot(SQLiteCommand command, string orderid, string suborderid, string bindid, string bindromm, decimal bindcomm, decimal firstcomm, decimal secondcomm, string strSetdoStatus = "", bool IsDelete = false)
+        private static void orderAllot(SQLiteCommand command, string orderid, string suborderid, string bindid, string bindroom, decimal bindcomm, decimal firstcomm, decimal secondcomm, string strSetdoStatus = "", bool IsDelete = false)
         {
             string strBindidNickName = "";
             decimal selfIntegral = 0;
@@ -1948,7 +1947,7 @@ namespace SYDARIX
                     {
                         string Msg10 = MyUserSettings.User_OrderTishiyu.Find(p => { return p.id == 10; }).prompt;
                         Msg10 = Msg10.Replace("[订单号]", orderid).Replace("[返利金额]", MyConvertClass.mTOi(bindcomm, -1).ToString()).Replace("[积分名称]", MyUserSettings.User_IntegralName).Replace("[当前余额]", selfIntegral.ToString()).Replace("\r\n", "\n");
-                        sendMsg(bindid, bindromm, Msg10);
+                        sendMsg(bindid, bindroom, Msg10);
                     }
 
                     strMsg = "订单结算，订单号：" + orderid + ",商品ID：" + suborderid;
@@ -1960,7 +1959,7 @@ namespace SYDARIX
                     {
                         string Msg10 = MyUserSettings.User_OrderTishiyu.Find(p => { return p.id == 8; }).prompt;
                         Msg10 = Msg10.Replace("[订单号]", orderid).Replace("\r\n", "\n");
-                        sendMsg(bindid, bindromm, Msg10);
+                        sendMsg(bindid, bindroom, Msg10);
                     }
 
                     strMsg = "订单维权，订单号：" + orderid + ",商品ID：" + suborderid;
@@ -2103,8 +2102,8 @@ namespace SYDARIX
                         Msg9 = Msg9.Replace("[订单号]", dtr["orderid"].ToString()).Replace("[结算时间]", earningDate.AddDays(Convert.ToInt32(dtr["frozendays"])).ToString()).Replace("[返利金额]", MyConvertClass.mTOi(Convert.ToDecimal(dtr["bindcomm"]), -1).ToString()).Replace("[积分名称]", MyUserSettings.User_IntegralName).Replace("\r\n", "\n");
                         setParameter(command, "@Account", dtr["bindid"].ToString());
                         command.CommandText = "select RoomID from sydarix_member where Account = @Account";
-                        object simplyObj3 = command.ExecuteScalar();
-                        sendMsg(dtr["bindid"].ToString(), Convert.IsDBNull(simplyObj3) || simplyObj3 == null ? string.Empty : simplyObj3.ToString(), Msg9);
+                        object roomId = command.ExecuteScalar();
+                        sendMsg(dtr["bindid"].ToString(), Convert.IsDBNull(roomId) || roomId == null ? string.Empty : roomId.ToString(), Msg9);
                     }
                 }
             }
@@ -2147,8 +2146,8 @@ namespace SYDARIX
                 Msg7 = Msg7.Replace("[订单号]", dtr["orderid"].ToString()).Replace("\r\n", "\n");
                 setParameter(command, "@Account", dtr["bindid"].ToString());
                 command.CommandText = "select RoomID from sydarix_member where Account = @Account";
-                object simplyObj3 = command.ExecuteScalar();
-                sendMsg(dtr["bindid"].ToString(), Convert.IsDBNull(simplyObj3) || simplyObj3 == null ? string.Empty : simplyObj3.ToString(), Msg7);
+                object roomId = command.ExecuteScalar();
+                sendMsg(dtr["bindid"].ToString(), Convert.IsDBNull(roomId) || roomId == null ? string.Empty : roomId.ToString(), Msg7);
             }
         }
 
@@ -2165,11 +2164,11 @@ namespace SYDARIX
                 {
                     try
                     {
-                        foreach (MyTableRefund dt in dataList)
+                        foreach (MyTableRefund refund in dataList)
                         {
                             bool isExist = false;
                             string status = "";
-                            command.CommandText = "select * from sydarix_refund where TradeParentId ='" + dt.TradeParentId + "' and TradeSubId ='" + dt.TradeSubId + "'";
+                            command.CommandText = "select * from sydarix_refund where TradeParentId ='" + refund.TradeParentId + "' and TradeSubId ='" + refund.TradeSubId + "'";
                             using (SQLiteDataReader reader = command.ExecuteReader())
                             {
                                 isExist = reader.Read();
@@ -2177,19 +2176,19 @@ namespace SYDARIX
                             }
                             if (!isExist)
                             {
-                                command.CommandText = "insert into sydarix_refund values ('" + dt.AliNic + "','" + dt.TradeParentId + "','" + dt.TradeSubId + "','" + dt.AuctionTitle.Replace("'", "''") +
-                                             "'," + dt.RefundAmount + "," + dt.ReturnAmount + ",'" + dt.RightsStatus + "','" + dt.EarningTime.GetValueOrDefault().ToString("yyy-MM-dd HH:mm:ss") + "','" + 
-                                             dt.CreateTime.GetValueOrDefault().ToString("yyy-MM-dd HH:mm:ss") + "'," + 
-                                             (dt.Completetime.HasValue ? "'" + dt.Completetime.GetValueOrDefault().ToString("yyy-MM-dd HH:mm:ss") + "'":"null") + ")";
+                                command.CommandText = "insert into sydarix_refund values ('" + refund.AliNic + "','" + refund.TradeParentId + "','" + refund.TradeSubId + "','" + refund.AuctionTitle.Replace("'", "''") +
+                                             "'," + refund.RefundAmount + "," + refund.ReturnAmount + ",'" + refund.RightsStatus + "','" + refund.EarningTime.GetValueOrDefault().ToString("yyy-MM-dd HH:mm:ss") + "','" + 
+                                             refund.CreateTime.GetValueOrDefault().ToString("yyy-MM-dd HH:mm:ss") + "'," + 
+                                             (refund.Completetime.HasValue ? "'" + refund.Completetime.GetValueOrDefault().ToString("yyy-MM-dd HH:mm:ss") + "'":"null") + ")";
                                 command.ExecuteNonQuery();
                             }
                             else if (status =="维权创建")
                             {
-                                if (dt.RightsStatus == "维权成功" || dt.RightsStatus == "维权失败" || dt.RightsStatus == "等待处理")
+                                if (refund.RightsStatus == "维权成功" || refund.RightsStatus == "维权失败" || refund.RightsStatus == "等待处理")
                                 {
-                                    command.CommandText = "update sydarix_refund set ReturnAmount = " + dt.ReturnAmount + ", RightsStatus ='" + dt.RightsStatus +
-                                    "', Completetime =" + (dt.Completetime.HasValue ? "'" + dt.Completetime.GetValueOrDefault().ToString("yyy-MM-dd HH:mm:ss") + "'" : "null") + " where AliNic='" + dt.AliNic + "'" +
-                                    " and TradeParentId ='" + dt.TradeParentId + "' and TradeSubId ='" + dt.TradeSubId + "'";
+                                    command.CommandText = "update sydarix_refund set ReturnAmount = " + refund.ReturnAmount + ", RightsStatus ='" + refund.RightsStatus +
+                                    "', Completetime =" + (refund.Completetime.HasValue ? "'" + refund.Completetime.GetValueOrDefault().ToString("yyy-MM-dd HH:mm:ss") + "'" : "null") + " where AliNic='" + refund.AliNic + "'" +
+                                    " and TradeParentId ='" + refund.TradeParentId + "' and TradeSubId ='" + refund.TradeSubId + "'";
                                     command.ExecuteNonQuery();
                                 }
                             }
