@@ -592,18 +592,18 @@ namespace SYDARIX
                             return false;
                         }
 
-                        int IntegralRate1;
+                        int MemberIntegralRate;
                         decimal Freeze,
                                 Historical;
 
-                        IntegralRate1 = Convert.ToInt32(dr["IntegralRate"]);
+                        MemberIntegralRate = Convert.ToInt32(dr["IntegralRate"]);
                         Freeze = Convert.ToDecimal(dr["Freeze"]);
                         Historical = Convert.ToDecimal(dr["Historical"]);
 
                         dr.Close();
 
-                        if (IntegralRate != IntegralRate1)
-                            Amount = MyConvertClass.mTOi(MyConvertClass.iTOm(Amount, IntegralRate), IntegralRate1);
+                        if (IntegralRate != MemberIntegralRate)
+                            Amount = MyConvertClass.mTOi(MyConvertClass.iTOm(Amount, IntegralRate), MemberIntegralRate);
 
                         if (Freeze < Amount)
                             return false;
@@ -1256,13 +1256,13 @@ namespace SYDARIX
         /// <summary>
         /// 帮助领单
         /// </summary>
-        public static bool bindOrder(DataRowCollection drc, string sender, string roomchat, out decimal lastPrice, out int goodsNum, out decimal comm, out bool msgFLg)
+        public static bool bindOrder(DataRowCollection drc, string sender, string roomchat, out decimal lastPrice, out int goodsNum, out decimal comm, out bool msgFlg)
         {
             bool bRtn = false;
             lastPrice = 0;
             goodsNum = 0;
             comm = 0;
-            msgFLg = false;
+            msgFlg = false;
             using (SQLiteConnection conn = getConnection())
             {
                 conn.Open();
@@ -1296,7 +1296,7 @@ namespace SYDARIX
                                                 orderUpdate(command, dr, -1);
                                             else
                                             {
-                                                msgFLg = true;
+                                                msgFlg = true;
 
                                                 setParameter(command, "@Orderid", dr["orderid"].ToString());
                                                 setParameter(command, "@Suborderid", dr["suborderid"].ToString());
@@ -1307,7 +1307,7 @@ namespace SYDARIX
                                         }
                                     }
                                     else
-                                        msgFLg = true;
+                                        msgFlg = true;
                                         
                                 }
                             }
