@@ -50,16 +50,15 @@ namespace SYDARIX
 			MatchCollection matchCollection = Regex.Matches(text, "\\\\u([0-9a-fA-F]{4})");
 			if (matchCollection != null && matchCollection.Count > 0)
 			{
-				foreach (object obj in matchCollection)
+				foreach (Match match in matchCollection)
 				{
-					Match match = (Match)obj;
 					string oldValue = match.Value;
-					string s = oldValue.Substring(2);
+					string hexCode = oldValue.Substring(2);
 					byte[] array = new byte[2];
-					int num = Convert.ToInt32(s.Substring(0, 2), 16);
-					int num2 = Convert.ToInt32(s.Substring(2), 16);
-					array[0] = (byte)num2;
-					array[1] = (byte)num;
+					int highByte = Convert.ToInt32(hexCode.Substring(0, 2), 16);
+					int lowByte = Convert.ToInt32(hexCode.Substring(2), 16);
+					array[0] = (byte)lowByte;
+					array[1] = (byte)highByte;
 					text = text.Replace(oldValue, Encoding.Unicode.GetString(array));
 				}
 			}
@@ -264,15 +263,15 @@ namespace SYDARIX
 			{
 				return null;
 			}
-			byte[] array = MyConvertClass.ReadFile_(picpath);
+			byte[] array = MyConvertClass.ReadFile(picpath);
 			if (array == null)
 			{
 				return null;
 			}
-			string name = "iso-8859-1";
+			string encodingName = "iso-8859-1";
 			string text = string.Format("--{0}", boundary);
-			string text2 = string.Format("--{0}--", boundary);
-			string s = MyConvertClass.SubString_Last(picpath, ".", string.Empty);
+			string endBoundary = string.Format("--{0}--", boundary);
+			string extension = MyConvertClass.SubString_Last(picpath, ".", string.Empty);
 			StringBuilder stringBuilder = new StringBuilder();
 			stringBuilder.AppendLine(text);
 			stringBuilder.AppendLine(string.Format("Content-Disposition: form-data; name=\"{0}\"", "id"));
@@ -285,7 +284,7 @@ namespace SYDARIX
 			stringBuilder.AppendLine(text);
 			stringBuilder.AppendLine(string.Format("Content-Disposition: form-data; name=\"{0}\"", "type"));
 			stringBuilder.AppendLine();
-			stringBuilder.AppendLine("image/" + s);
+			stringBuilder.AppendLine("image/" + extension);
 			stringBuilder.AppendLine(text);
 			stringBuilder.AppendLine(string.Format("Content-Disposition: form-data; name=\"{0}\"", "lastModifiedDate"));
 			stringBuilder.AppendLine();
@@ -331,12 +330,12 @@ namespace SYDARIX
 			stringBuilder.AppendLine("undefined");
 			stringBuilder.AppendLine(text);
 			stringBuilder.AppendLine(string.Format("Content-Disposition: form-data; name=\"{0}\"; filename=\"{1}\"", "filename", picname));
-			stringBuilder.AppendLine("Content-Type: image/" + s);
+			stringBuilder.AppendLine("Content-Type: image/" + extension);
 			stringBuilder.AppendLine();
-			string value = Encoding.GetEncoding(name).GetString(array);
+			string value = Encoding.GetEncoding(encodingName).GetString(array);
 			stringBuilder.AppendLine(value);
-			stringBuilder.AppendLine(text2);
-			return Encoding.GetEncoding(name).GetBytes(stringBuilder.ToString());
+			stringBuilder.AppendLine(endBoundary);
+			return Encoding.GetEncoding(encodingName).GetBytes(stringBuilder.ToString());
 		}
 		public static byte[] getMultipartContent(string picpath, string picname, string uin, string sid, string skey, string DeviceID, string ClientMediaId, string boundary, string ticket)
 		{
@@ -344,15 +343,15 @@ namespace SYDARIX
 			{
 				return null;
 			}
-			byte[] array = MyConvertClass.ReadFile_(picpath);
+			byte[] array = MyConvertClass.ReadFile(picpath);
 			if (array == null)
 			{
 				return null;
 			}
-			string name = "iso-8859-1";
+			string encodingName = "iso-8859-1";
 			string text = string.Format("--{0}", boundary);
-			string text2 = string.Format("--{0}--", boundary);
-			string s = MyConvertClass.SubString_Last(picpath, ".", string.Empty);
+			string endBoundary = string.Format("--{0}--", boundary);
+			string extension = MyConvertClass.SubString_Last(picpath, ".", string.Empty);
 			StringBuilder stringBuilder = new StringBuilder();
 			stringBuilder.AppendLine(text);
 			stringBuilder.AppendLine(string.Format("Content-Disposition: form-data; name=\"{0}\"", "id"));
@@ -365,7 +364,7 @@ namespace SYDARIX
 			stringBuilder.AppendLine(text);
 			stringBuilder.AppendLine(string.Format("Content-Disposition: form-data; name=\"{0}\"", "type"));
 			stringBuilder.AppendLine();
-			stringBuilder.AppendLine("image/" + s);
+			stringBuilder.AppendLine("image/" + extension);
 			stringBuilder.AppendLine(text);
 			stringBuilder.AppendLine(string.Format("Content-Disposition: form-data; name=\"{0}\"", "lastModifiedDate"));
 			stringBuilder.AppendLine();
@@ -411,14 +410,14 @@ namespace SYDARIX
 			stringBuilder.AppendLine("undefined");
 			stringBuilder.AppendLine(text);
 			stringBuilder.AppendLine(string.Format("Content-Disposition: form-data; name=\"{0}\"; filename=\"{1}\"", "filename", picname));
-			stringBuilder.AppendLine("Content-Type: image/" + s);
+			stringBuilder.AppendLine("Content-Type: image/" + extension);
 			stringBuilder.AppendLine();
-			string value = Encoding.GetEncoding(name).GetString(array);
+			string value = Encoding.GetEncoding(encodingName).GetString(array);
 			stringBuilder.AppendLine(value);
-			stringBuilder.AppendLine(text2);
-			return Encoding.GetEncoding(name).GetBytes(stringBuilder.ToString());
+			stringBuilder.AppendLine(endBoundary);
+			return Encoding.GetEncoding(encodingName).GetBytes(stringBuilder.ToString());
 		}
-		private static byte[] ReadFile_(string fileName)
+		private static byte[] ReadFile(string fileName)
 		{
 			if (!File.Exists(fileName))
 			{
@@ -500,11 +499,11 @@ namespace SYDARIX
 				if (paramContent[i] == '[' && i + 2 < length && paramContent[i + 1] == 'e' && paramContent[i + 2] == ']')
 				{
 					i += 3;
-					i = MyConvertClass.ChangUnicodeToUTF16(paramContent, stringBuilder, tmps, i);
+					i = MyConvertClass.ChangeUnicodeToUTF16(paramContent, stringBuilder, tmps, i);
 					if (i < paramContent.Length && paramContent[i] == '-')
 					{
 						i++;
-						i = MyConvertClass.ChangUnicodeToUTF16(paramContent, stringBuilder, tmps, i);
+						i = MyConvertClass.ChangeUnicodeToUTF16(paramContent, stringBuilder, tmps, i);
 					}
 					if (i + 3 < paramContent.Length && paramContent[i] == '[' && paramContent[i + 1] == '/' && paramContent[i + 2] == 'e' && paramContent[i + 3] == ']')
 					{
@@ -519,7 +518,7 @@ namespace SYDARIX
 			}
 			return stringBuilder.ToString();
 		}
-		private static int ChangUnicodeToUTF16(string paramContent, StringBuilder sb, StringBuilder tmps, int i)
+		private static int ChangeUnicodeToUTF16(string paramContent, StringBuilder sb, StringBuilder tmps, int i)
 		{
 			if (i < paramContent.Length)
 			{
@@ -564,66 +563,66 @@ namespace SYDARIX
 		}
 		private static int EmojiToUTF16(int V, bool LowHeight = true)
 		{
-			int num = V - 65536;
-			int num2 = num >> 10;
-			int num3 = num & 1023;
-			int num4 = 55296;
-			int num5 = 56320;
-			num4 |= num2;
-			num5 |= num3;
+			int offset = V - 65536;
+			int highBits = offset >> 10;
+			int lowBits = offset & 1023;
+			int highSurrogate = 55296;
+			int lowSurrogate = 56320;
+			highSurrogate |= highBits;
+			lowSurrogate |= lowBits;
 			if (LowHeight)
 			{
-				return num5 << 16 | num4;
+				return lowSurrogate << 16 | highSurrogate;
 			}
-			return num4 << 16 | num5;
+			return highSurrogate << 16 | lowSurrogate;
 		}
 		private static string EmojiCodeToUTF16String(string EmojiCode)
 		{
-			int num = 0;
+			int codePoint = 0;
 			if (EmojiCode.EndsWith("[/e]"))
 			{
 				EmojiCode = EmojiCode.Substring(0, EmojiCode.LastIndexOf("[/e]"));
 			}
 			try
 			{
-				num = int.Parse(EmojiCode, System.Globalization.NumberStyles.HexNumber);
+				codePoint = int.Parse(EmojiCode, System.Globalization.NumberStyles.HexNumber);
 			}
 			catch
 			{
 				throw new KeyNotFoundException(EmojiCode);
 			}
-			if (num < 65536)
+			if (codePoint < 65536)
 			{
-				return ((char)num).ToString();
+				return ((char)codePoint).ToString();
 			}
-			byte[] bytes = BitConverter.GetBytes(MyConvertClass.EmojiToUTF16(num, true));
+			byte[] bytes = BitConverter.GetBytes(MyConvertClass.EmojiToUTF16(codePoint, true));
 			return Encoding.Unicode.GetString(bytes);
 		}
 		public static string GetShortUrl(string url)
 		{
-			int num = 3;
-			bool flag;
+			int triesLeft = 3;
+			bool failed;
 			string result;
 			while (true)
 			{
-				flag = false;
+				failed = false;
 				result = url;
 				MyHttpRequest myHttpRequest = new MyHttpRequest();
 				myHttpRequest.Method = "POST";
 				myHttpRequest.PostData = Encoding.UTF8.GetBytes("smallurl=" + HttpUtility.UrlEncode(url, Encoding.UTF8));
-				string text = myHttpRequest.HttpRequest("http://00o.cn/api.php", null);
+				string response = myHttpRequest.HttpRequest("http://00o.cn/api.php", null);
 				ShortInfo shortInfo = new ShortInfo();
-				bool flag2 = false;
-				shortInfo = JsonFormat.Str_To_Class<ShortInfo>(text, out flag2);
-				if (flag2 && !string.IsNullOrEmpty(shortInfo.Url))
+				bool succ = false;
+				shortInfo = JsonFormat.Str_To_Class<ShortInfo>(response, out succ);
+				if (succ && !string.IsNullOrEmpty(shortInfo.Url))
 				{
 					result = shortInfo.Url;
 				}
 				else
 				{
-					flag = true;
+					failed = true;
 				}
-				if (!flag || num <= 0)
+				if (!failed || triesLeft <= 0)
 				{
 					break;
 				}
@@ -631,7 +630,7 @@ namespace SYDARIX
 				{
 					Thread.Sleep(500);
 				}
-				num--;
+				triesLeft--;
 			}
 			return result;
 		}
@@ -642,16 +641,16 @@ namespace SYDARIX
 			{
 				MemoryStream memoryStream = new MemoryStream();
 				img.Save(memoryStream, img.RawFormat);
-				byte[] array = new byte[memoryStream.Length];
+				byte[] imageBytes = new byte[memoryStream.Length];
 				memoryStream.Seek(0L, SeekOrigin.Begin);
-				memoryStream.Read(array, 0, Convert.ToInt32(memoryStream.Length));
+				memoryStream.Read(imageBytes, 0, Convert.ToInt32(memoryStream.Length));
 				memoryStream.Dispose();
 				MD5CryptoServiceProvider mD5CryptoServiceProvider = new MD5CryptoServiceProvider();
-				byte[] array2 = mD5CryptoServiceProvider.ComputeHash(array);
+				byte[] hashBytes = mD5CryptoServiceProvider.ComputeHash(imageBytes);
 				StringBuilder stringBuilder = new StringBuilder();
-				for (int i = 0; i < array2.Length; i++)
+				for (int i = 0; i < hashBytes.Length; i++)
 				{
-					stringBuilder.Append(array2[i].ToString("x2"));
+					stringBuilder.Append(hashBytes[i].ToString("x2"));
 				}
 				result = stringBuilder.ToString();
 			}
@@ -801,9 +800,9 @@ namespace SYDARIX
 				requestStream.Close();
 				HttpWebResponse httpWebResponse = (HttpWebResponse)httpWebRequest.GetResponse();
 				StreamReader streamReader = new StreamReader(httpWebResponse.GetResponseStream(), Encoding.UTF8);
-				string text = streamReader.ReadToEnd();
+				string responseText = streamReader.ReadToEnd();
 				streamReader.Close();
-				if (text.Equals("0001"))
+				if (responseText.Equals("0001"))
 				{
 					result = "http://wx.goodspage.example/goods_test.html?account=" + account;
 				}
@@ -817,20 +816,19 @@ namespace SYDARIX
 		public static string GetOrderRecordUrl(string sender, string name)
 		{
 			string result = "";
-			long num = 0L;
+			long count = 0L;
 			string text = string.Empty;
-			DataSet dataSet = MySQLiteHelper.tableSelect("sydarix_order", "bindid ='" + (sender ?? "").Replace("'", "''") + "'", "ordertime desc", 100, 0, out num);
+			DataSet dataSet = MySQLiteHelper.tableSelect("sydarix_order", "bindid ='" + (sender ?? "").Replace("'", "''") + "'", "ordertime desc", 100, 0, out count);
 			if (dataSet != null && dataSet.Tables.Count != 0 && dataSet.Tables[0].Rows.Count != 0)
 			{
-				int num2 = 1;
+				int rowNumber = 1;
 				foreach (DataRow dataRow in dataSet.Tables[0].Rows)
 				{
-					string text2 = text;
 					text = string.Concat(new object[]
 					{
-						text2,
+						text,
 						"[\"",
-						num2,
+						rowNumber,
 						"\",\"",
 						dataRow["ordertime"],
 						"\",\"",
@@ -845,11 +843,11 @@ namespace SYDARIX
 						(Convert.ToInt32(dataRow["doStatus"]) == 0) ? ((payStatus)((int)dataRow["payStatus"])).ToString() : "人工完结",
 						"\"]"
 					});
-					if (num2 != dataSet.Tables[0].Rows.Count)
+					if (rowNumber != dataSet.Tables[0].Rows.Count)
 					{
 						text += ",";
 					}
-					num2++;
+					rowNumber++;
 				}
 			}
 			text = string.Concat(new string[]
@@ -920,17 +918,17 @@ namespace SYDARIX
 		}
 		public static string GetShortUrlForAll(string url)
 		{
-			string text = MyUserSettings.User_ShortUrlPlatform;
-			if (text.Equals("不缩短"))
+			string platform = MyUserSettings.User_ShortUrlPlatform;
+			if (platform.Equals("不缩短"))
 			{
 				return url;
 			}
 			string result = string.Empty;
 			bool flag = false;
-			int num = 0;
+			int tries = 0;
 			do
 			{
-				switch (text)
+				switch (platform)
 				{
 				case "t.cn":
 					result = MyConvertClass.GetShortUrlForSina(url, out flag);
@@ -938,7 +936,7 @@ namespace SYDARIX
 					{
 						if (MyUserSettings.User_AutoChangePlat)
 						{
-							text = "rrd.me";
+							platform = "rrd.me";
 						}
 						else
 						{
@@ -952,7 +950,7 @@ namespace SYDARIX
 					{
 						if (MyUserSettings.User_AutoChangePlat)
 						{
-							text = "c7.gg";
+							platform = "c7.gg";
 						}
 						else
 						{
@@ -966,7 +964,7 @@ namespace SYDARIX
 					{
 						if (MyUserSettings.User_AutoChangePlat)
 						{
-							text = "kks.me";
+							platform = "kks.me";
 						}
 						else
 						{
@@ -980,7 +978,7 @@ namespace SYDARIX
 					{
 						if (MyUserSettings.User_AutoChangePlat)
 						{
-							text = "uee.me";
+							platform = "uee.me";
 						}
 						else
 						{
@@ -994,7 +992,7 @@ namespace SYDARIX
 					{
 						if (MyUserSettings.User_AutoChangePlat)
 						{
-							text = "u6.gg";
+							platform = "u6.gg";
 						}
 						else
 						{
@@ -1008,7 +1006,7 @@ namespace SYDARIX
 					{
 						if (MyUserSettings.User_AutoChangePlat)
 						{
-							text = "t.cn";
+							platform = "t.cn";
 						}
 						else
 						{
@@ -1019,31 +1017,31 @@ namespace SYDARIX
 				default:
 					return MyConvertClass.GetShortUrlForSina(url, out flag);
 				}
-				num++;
+				tries++;
 			}
-			while (!flag && num < 6);
+			while (!flag && tries < 6);
 			return result;
 		}
 		public static string GetShortUrlForSina(string url, out bool succ)
 		{
 			string text = "";
 			succ = false;
-			string text2 = url;
+			string requestUrl = url;
 			if (!url.StartsWith("http://api.t.sina.com.cn"))
 			{
-				text2 = "http://api.t.sina.com.cn/short_url/shorten.json?source=YOUR_SINA_APP_KEY&url_long=" + HttpUtility.UrlEncode(url);
+				requestUrl = "http://api.t.sina.com.cn/short_url/shorten.json?source=YOUR_SINA_APP_KEY&url_long=" + HttpUtility.UrlEncode(url);
 			}
 			try
 			{
-				HttpWebRequest httpWebRequest = (HttpWebRequest)WebRequest.Create(text2);
+				HttpWebRequest httpWebRequest = (HttpWebRequest)WebRequest.Create(requestUrl);
 				httpWebRequest.Timeout = 1000;
 				HttpWebResponse httpWebResponse = (HttpWebResponse)httpWebRequest.GetResponse();
 				StreamReader streamReader = new StreamReader(httpWebResponse.GetResponseStream(), Encoding.UTF8);
-				string text3 = streamReader.ReadToEnd();
+				string response = streamReader.ReadToEnd();
 				streamReader.Close();
-				if (!text3.Contains("error_code\":"))
+				if (!response.Contains("error_code\":"))
 				{
-					text = MyConvertClass.SubString(text3, "url_short\":\"", "\"");
+					text = MyConvertClass.SubString(response, "url_short\":\"", "\"");
 					if (!string.IsNullOrEmpty(text))
 					{
 						succ = true;
@@ -1065,22 +1063,22 @@ namespace SYDARIX
 		{
 			string text = "";
 			succ = false;
-			string text2 = url;
+			string requestUrl = url;
 			if (!url.StartsWith("http://api.rrd.me"))
 			{
-				text2 = "http://api.rrd.me/api.php?format=json&url=" + HttpUtility.UrlEncode(url).Replace("&amp;", "&");
+				requestUrl = "http://api.rrd.me/api.php?format=json&url=" + HttpUtility.UrlEncode(url).Replace("&amp;", "&");
 			}
 			try
 			{
-				HttpWebRequest httpWebRequest = (HttpWebRequest)WebRequest.Create(text2);
+				HttpWebRequest httpWebRequest = (HttpWebRequest)WebRequest.Create(requestUrl);
 				httpWebRequest.Timeout = 1000;
 				HttpWebResponse httpWebResponse = (HttpWebResponse)httpWebRequest.GetResponse();
 				StreamReader streamReader = new StreamReader(httpWebResponse.GetResponseStream(), Encoding.UTF8);
-				string text3 = streamReader.ReadToEnd();
+				string response = streamReader.ReadToEnd();
 				streamReader.Close();
-				if (text3.Contains("error\":0"))
+				if (response.Contains("error\":0"))
 				{
-					text = MyConvertClass.SubString(text3, "url\":\"", "\"").Replace("\\/", "/");
+					text = MyConvertClass.SubString(response, "url\":\"", "\"").Replace("\\/", "/");
 					if (!string.IsNullOrEmpty(text))
 					{
 						succ = true;
@@ -1102,22 +1100,22 @@ namespace SYDARIX
 		{
 			string text = "";
 			succ = false;
-			string text2 = url;
+			string requestUrl = url;
 			if (!url.StartsWith("http://api.c7.gg"))
 			{
-				text2 = "http://api.c7.gg/api.php?format=json&url=" + HttpUtility.UrlEncode(url).Replace("&amp;", "&");
+				requestUrl = "http://api.c7.gg/api.php?format=json&url=" + HttpUtility.UrlEncode(url).Replace("&amp;", "&");
 			}
 			try
 			{
-				HttpWebRequest httpWebRequest = (HttpWebRequest)WebRequest.Create(text2);
+				HttpWebRequest httpWebRequest = (HttpWebRequest)WebRequest.Create(requestUrl);
 				httpWebRequest.Timeout = 1000;
 				HttpWebResponse httpWebResponse = (HttpWebResponse)httpWebRequest.GetResponse();
 				StreamReader streamReader = new StreamReader(httpWebResponse.GetResponseStream(), Encoding.UTF8);
-				string text3 = streamReader.ReadToEnd();
+				string response = streamReader.ReadToEnd();
 				streamReader.Close();
-				if (text3.Contains("error\":0"))
+				if (response.Contains("error\":0"))
 				{
-					text = MyConvertClass.SubString(text3, "url\":\"", "\"").Replace("\\/", "/");
+					text = MyConvertClass.SubString(response, "url\":\"", "\"").Replace("\\/", "/");
 					if (!string.IsNullOrEmpty(text))
 					{
 						succ = true;
@@ -1139,22 +1137,22 @@ namespace SYDARIX
 		{
 			string text = "";
 			succ = false;
-			string text2 = url;
+			string requestUrl = url;
 			if (!url.StartsWith("http://api.kks.me"))
 			{
-				text2 = "http://api.kks.me/api.php?format=json&url=" + HttpUtility.UrlEncode(url).Replace("&amp;", "&");
+				requestUrl = "http://api.kks.me/api.php?format=json&url=" + HttpUtility.UrlEncode(url).Replace("&amp;", "&");
 			}
 			try
 			{
-				HttpWebRequest httpWebRequest = (HttpWebRequest)WebRequest.Create(text2);
+				HttpWebRequest httpWebRequest = (HttpWebRequest)WebRequest.Create(requestUrl);
 				httpWebRequest.Timeout = 1000;
 				HttpWebResponse httpWebResponse = (HttpWebResponse)httpWebRequest.GetResponse();
 				StreamReader streamReader = new StreamReader(httpWebResponse.GetResponseStream(), Encoding.UTF8);
-				string text3 = streamReader.ReadToEnd();
+				string response = streamReader.ReadToEnd();
 				streamReader.Close();
-				if (text3.Contains("error\":0"))
+				if (response.Contains("error\":0"))
 				{
-					text = MyConvertClass.SubString(text3, "url\":\"", "\"").Replace("\\/", "/");
+					text = MyConvertClass.SubString(response, "url\":\"", "\"").Replace("\\/", "/");
 					if (!string.IsNullOrEmpty(text))
 					{
 						succ = true;
@@ -1176,22 +1174,22 @@ namespace SYDARIX
 		{
 			string text = "";
 			succ = false;
-			string text2 = url;
+			string requestUrl = url;
 			if (!url.StartsWith("http://api.uee.me"))
 			{
-				text2 = "http://api.uee.me/api.php?format=json&url=" + HttpUtility.UrlEncode(url).Replace("&amp;", "&");
+				requestUrl = "http://api.uee.me/api.php?format=json&url=" + HttpUtility.UrlEncode(url).Replace("&amp;", "&");
 			}
 			try
 			{
-				HttpWebRequest httpWebRequest = (HttpWebRequest)WebRequest.Create(text2);
+				HttpWebRequest httpWebRequest = (HttpWebRequest)WebRequest.Create(requestUrl);
 				httpWebRequest.Timeout = 1000;
 				HttpWebResponse httpWebResponse = (HttpWebResponse)httpWebRequest.GetResponse();
 				StreamReader streamReader = new StreamReader(httpWebResponse.GetResponseStream(), Encoding.UTF8);
-				string text3 = streamReader.ReadToEnd();
+				string response = streamReader.ReadToEnd();
 				streamReader.Close();
-				if (text3.Contains("error\":0"))
+				if (response.Contains("error\":0"))
 				{
-					text = MyConvertClass.SubString(text3, "url\":\"", "\"").Replace("\\/", "/");
+					text = MyConvertClass.SubString(response, "url\":\"", "\"").Replace("\\/", "/");
 					if (!string.IsNullOrEmpty(text))
 					{
 						succ = true;
@@ -1213,22 +1211,22 @@ namespace SYDARIX
 		{
 			string text = "";
 			succ = false;
-			string text2 = url;
+			string requestUrl = url;
 			if (!url.StartsWith("http://api.u6.gg"))
 			{
-				text2 = "http://api.u6.gg/api.php?format=json&url=" + HttpUtility.UrlEncode(url).Replace("&amp;", "&");
+				requestUrl = "http://api.u6.gg/api.php?format=json&url=" + HttpUtility.UrlEncode(url).Replace("&amp;", "&");
 			}
 			try
 			{
-				HttpWebRequest httpWebRequest = (HttpWebRequest)WebRequest.Create(text2);
+				HttpWebRequest httpWebRequest = (HttpWebRequest)WebRequest.Create(requestUrl);
 				httpWebRequest.Timeout = 1000;
 				HttpWebResponse httpWebResponse = (HttpWebResponse)httpWebRequest.GetResponse();
 				StreamReader streamReader = new StreamReader(httpWebResponse.GetResponseStream(), Encoding.UTF8);
-				string text3 = streamReader.ReadToEnd();
+				string response = streamReader.ReadToEnd();
 				streamReader.Close();
-				if (text3.Contains("error\":0"))
+				if (response.Contains("error\":0"))
 				{
-					text = MyConvertClass.SubString(text3, "url\":\"", "\"").Replace("\\/", "/");
+					text = MyConvertClass.SubString(response, "url\":\"", "\"").Replace("\\/", "/");
 					if (!string.IsNullOrEmpty(text))
 					{
 						succ = true;
@@ -1279,21 +1277,21 @@ namespace SYDARIX
 		}
 		public static void setOemInfo()
 		{
-			string text = ConfigurationManager.AppSettings["agentId"];
-			if (string.IsNullOrEmpty(text))
+			string agentId = ConfigurationManager.AppSettings["agentId"];
+			if (string.IsNullOrEmpty(agentId))
 			{
-				text = "10001";
+				agentId = "10001";
 			}
 			MyHttpRequest myHttpRequest = new MyHttpRequest();
 			try
 			{
-				string text2 = myHttpRequest.HttpRequest(MyDefaultData.Def_BaseURL + "oem/query/softName?oemId=" + text, null);
-				if (!text2.Contains("softName\":null") && MyConvertClass.SubString(text2, "code\":", ",") == "1")
+				string response = myHttpRequest.HttpRequest(MyDefaultData.Def_BaseURL + "oem/query/softName?oemId=" + agentId, null);
+				if (!response.Contains("softName\":null") && MyConvertClass.SubString(response, "code\":", ",") == "1")
 				{
-					MyUserSettings.User_SoftName = MyConvertClass.SubString(text2, "softName\":\"", "\",");
-					if (!text2.Contains("remark1\":null"))
+					MyUserSettings.User_SoftName = MyConvertClass.SubString(response, "softName\":\"", "\",");
+					if (!response.Contains("remark1\":null"))
 					{
-						MyUserSettings.User_RenewUrl = MyConvertClass.SubString(text2, "remark1\":\"", "\",");
+						MyUserSettings.User_RenewUrl = MyConvertClass.SubString(response, "remark1\":\"", "\",");
 					}
 				}
 			}
@@ -1310,13 +1308,13 @@ namespace SYDARIX
 			MyHttpRequest myHttpRequest = new MyHttpRequest();
 			try
 			{
-				string text = myHttpRequest.HttpRequest(MyDefaultData.Def_BaseURL + "oem/query/softName?oemId=10001", null);
-				if (!text.Contains("softName\":null") && MyConvertClass.SubString(text, "code\":", ",") == "1")
+				string response = myHttpRequest.HttpRequest(MyDefaultData.Def_BaseURL + "oem/query/softName?oemId=10001", null);
+				if (!response.Contains("softName\":null") && MyConvertClass.SubString(response, "code\":", ",") == "1")
 				{
-					MyUserSettings.User_SoftName = MyConvertClass.SubString(text, "softName\":\"", "\",");
-					if (!text.Contains("remark1\":null"))
+					MyUserSettings.User_SoftName = MyConvertClass.SubString(response, "softName\":\"", "\",");
+					if (!response.Contains("remark1\":null"))
 					{
-						MyUserSettings.User_RenewUrl = MyConvertClass.SubString(text, "remark1\":\"", "\",");
+						MyUserSettings.User_RenewUrl = MyConvertClass.SubString(response, "remark1\":\"", "\",");
 					}
 				}
 			}
@@ -1402,9 +1400,9 @@ namespace SYDARIX
 		public static bool findEmpty(DataRowCollection drc)
 		{
 			bool result = false;
-			foreach (object obj in drc)
+			foreach (DataRow row in drc)
 			{
-				if (string.IsNullOrEmpty(((DataRow)obj)["bindid"].ToString()))
+				if (string.IsNullOrEmpty(row["bindid"].ToString()))
 				{
 					result = true;
 					break;
@@ -1454,16 +1452,16 @@ namespace SYDARIX
 		public static bool getAdzoneLink(string goodsId, string pid, MyHttpCookie AliCookie, ref string ShortLinkUrl, ref string tkl, string strPlus = "")
 		{
 			bool result = false;
-			string text = string.Empty;
-			string text2 = string.Empty;
-			string text3 = AliCookie.GetCookieValue("_tb_token_");
+			string adzoneId = string.Empty;
+			string siteId = string.Empty;
+			string tbToken = AliCookie.GetCookieValue("_tb_token_");
 			try
 			{
-				text = pid.Split(new char[]
+				adzoneId = pid.Split(new char[]
 				{
 					'_'
 				})[3];
-				text2 = pid.Split(new char[]
+				siteId = pid.Split(new char[]
 				{
 					'_'
 				})[2];
@@ -1471,7 +1469,7 @@ namespace SYDARIX
 			catch
 			{
 			}
-			if (string.IsNullOrEmpty(text) || string.IsNullOrEmpty(text2) || string.IsNullOrEmpty(text3))
+			if (string.IsNullOrEmpty(adzoneId) || string.IsNullOrEmpty(siteId) || string.IsNullOrEmpty(tbToken))
 			{
 				return result;
 			}
@@ -1483,23 +1481,23 @@ namespace SYDARIX
 			{
 				strPlus += "&scenes=3";
 			}
-			string text4 = string.Concat(new object[]
+			string url = string.Concat(new object[]
 			{
 				"http://pub.alimama.com/common/code/getAuctionCode.json?auctionid=",
 				goodsId,
 				"&adzoneid=",
-				text,
+				adzoneId,
 				"&siteid=",
-				text2,
+				siteId,
 				"&t=",
 				MyConvertClass.UNIX_TIMESTAMP(DateTime.Now),
 				"&_tb_token_=",
-				text3,
+				tbToken,
 				strPlus
 			});
 			MyHttpRequest myHttpRequest = new MyHttpRequest();
 			myHttpRequest.SetDefault();
-			string content = myHttpRequest.HttpRequest(text4, AliCookie);
+			string content = myHttpRequest.HttpRequest(url, AliCookie);
 			bool succ = false;
 			AuctionCodeJson.AuctionCode auctionCode = JsonFormat.Str_To_Class<AuctionCodeJson.AuctionCode>(content, out succ);
 			if (succ && auctionCode.Ok && !string.IsNullOrEmpty(auctionCode.Data.ShortLinkUrl) && !string.IsNullOrEmpty(auctionCode.Data.TaoToken))
@@ -1517,7 +1515,7 @@ namespace SYDARIX
 			{
 				try
 				{
-					string[] array = new string[]
+					string[] symbols = new string[]
 					{
 						"\uE03F",
 						"\uE12F",
@@ -1528,8 +1526,8 @@ namespace SYDARIX
 						"\uE057",
 						"\uE144"
 					};
-					int num = new Random().Next(0, 5);
-					result = oldTkl.Replace("￥", array[num]);
+					int index = new Random().Next(0, 5);
+					result = oldTkl.Replace("￥", symbols[index]);
 				}
 				catch
 				{
@@ -1599,19 +1597,19 @@ namespace SYDARIX
 		}
 		public static string GenerateCheckCode(int num)
 		{
-			int num2;
-			char c;
-			string text = string.Empty;
+			int randomValue;
+			char digit;
+			string code = string.Empty;
 			RNGCryptoServiceProvider random = new RNGCryptoServiceProvider();
 			byte[] buffer = new byte[4];
 			for (int i = 0; i < num; i++)
 			{
 				random.GetBytes(buffer);
-				num2 = BitConverter.ToInt32(buffer, 0) & int.MaxValue;
-				c = (char)(48 + (ushort)(num2 % 10));
-				text += c.ToString();
+				randomValue = BitConverter.ToInt32(buffer, 0) & int.MaxValue;
+				digit = (char)(48 + (ushort)(randomValue % 10));
+				code += digit.ToString();
 			}
-			return text;
+			return code;
 		}
 	}
 }
