@@ -68,8 +68,6 @@ namespace SYDARIX
             MyHttpRequest hr = new MyHttpRequest();
             bool IsOk = false;
             string url = string.Empty;
-            string check = string.Empty;
-            string mUid = string.Empty;
             bool succ = false;
             string goodsid = GetGoodsID(keywords,out succ);
             if (string.IsNullOrEmpty(goodsid))
@@ -671,7 +669,6 @@ namespace SYDARIX
             //只请求淘宝系的链接（短链接、活动页）
             var tb_host = @"^(?:https?://)?(?:[-\w]+\.)*(?:taobao\.com|tmall\.com|juhuasuan\.com|b1yt\.com|zmnxbc\.com)(?:[:/?#]|$)";
             string outputString = string.Empty;
-            string redirecturlHtml = string.Empty;
             string mUrlPath = string.Empty;
 
 
@@ -792,19 +789,19 @@ namespace SYDARIX
                 }
             }
 
-            var pat1 = @"id=(\d{8,15})";
+            var idPattern = @"id=(\d{8,15})";
             if (mUrlPath.Contains("ju.taobao.com") || mUrlPath.Contains("juhuasuan.com"))
             {
-                pat1 = @"item_id=(\d{8,15})";
+                idPattern = @"item_id=(\d{8,15})";
             }
-            string temp = string.Empty;
-            Match m1 = Regex.Match(mUrlPath, pat1);
-            if (m1.Success)
+            string goodsId = string.Empty;
+            Match idMatch = Regex.Match(mUrlPath, idPattern);
+            if (idMatch.Success)
             {
-                temp = m1.Groups[1].Value;
+                goodsId = idMatch.Groups[1].Value;
             }
 
-            return temp;
+            return goodsId;
 
         }
 

@@ -31,18 +31,18 @@ namespace SYDARIX
                 }
 
                 string KeyStr = MyConvertClass.SubString(strRes, "Quan_id\":\"", "\",");
-                decimal c;
+                decimal price;
                 // An unparsable price returns empty and leaves Coupon unchanged. Network or read
                 // errors end the same way through the catch.
-                if (!decimal.TryParse(MyConvertClass.SubString(strRes, "Quan_price\":\"", "\","), out c))
+                if (!decimal.TryParse(MyConvertClass.SubString(strRes, "Quan_price\":\"", "\","), out price))
                 {
                     return string.Empty;
                 }
 
-                if (c > Coupon)
+                if (price > Coupon)
                 {
                     couponKey = KeyStr;
-                    Coupon = c;
+                    Coupon = price;
                 }
             }
             catch

@@ -38,18 +38,18 @@ namespace SYDARIX
                 }
 
                 string KeyStr = MyConvertClass.SubString(strRes, "coupon_id\":\"", "\",");
-                decimal c;
-                if (!decimal.TryParse(MyConvertClass.SubString(strRes, "coupon_price\":\"", "\","), out c))
+                decimal price;
+                if (!decimal.TryParse(MyConvertClass.SubString(strRes, "coupon_price\":\"", "\","), out price))
                 {
                     return string.Empty;
                 }
 
                 // Strictly greater only. A price equal to the current best leaves both the key and
                 // Coupon as they were.
-                if (c > Coupon)
+                if (price > Coupon)
                 {
                     couponKey = KeyStr;
-                    Coupon = c;
+                    Coupon = price;
                 }
             }
             catch

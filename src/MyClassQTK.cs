@@ -40,18 +40,18 @@ namespace SYDARIX
                 }
 
                 string KeyStr = MyConvertClass.SubString(strRes, "coupon_id\":\"", "\",");
-                decimal c;
-                if (!decimal.TryParse(MyConvertClass.SubString(strRes, "coupon_price\":\"", "\","), out c))
+                decimal price;
+                if (!decimal.TryParse(MyConvertClass.SubString(strRes, "coupon_price\":\"", "\","), out price))
                 {
                     return string.Empty;
                 }
 
                 // An equal amount returns empty and keeps the earlier value, so ties go to
                 // whichever lookup ran first.
-                if (c > Coupon)
+                if (price > Coupon)
                 {
                     couponKey = KeyStr;
-                    Coupon = c;
+                    Coupon = price;
                 }
             }
             catch

@@ -83,10 +83,10 @@ namespace SYDARIX
                     //  获取大额优惠券项目ID（2016-10-27添加）
                     string url = "http://pub.alimama.com/pubauc/getCommonCampaignByItemId.json?itemId=" + goods_Id;
                     request.AllowAutoRedirect = true;
-                    string Str = request.HttpRequest(url, AliCookie);
-                    bool parseErr;
-                    AliCampaignJson.AliCampaign aliCampaign = JsonFormat.Str_To_Class<AliCampaignJson.AliCampaign>(Str, out parseErr);
-                    if (parseErr && aliCampaign != null && aliCampaign.Data != null && aliCampaign.Data.Length > 0)
+                    string response = request.HttpRequest(url, AliCookie);
+                    bool campaignsParsed;
+                    AliCampaignJson.AliCampaign aliCampaign = JsonFormat.Str_To_Class<AliCampaignJson.AliCampaign>(response, out campaignsParsed);
+                    if (campaignsParsed && aliCampaign != null && aliCampaign.Data != null && aliCampaign.Data.Length > 0)
                     {
                         foreach (AliCampaignJson.Datum itemsKey in aliCampaign.Data)
                         {
@@ -112,10 +112,10 @@ namespace SYDARIX
                 }
                 //  查询鹊桥计划佣金
                 request.SetDefault();
-                string qqhdJqway = request.HttpRequest("http://pub.alimama.com/items/channel/qqhd.json?q=https://item.taobao.com/item.htm?id=" + goods_Id + "&channel=qqhd&toPage=1&sortType=1&perPageSize=10", AliCookie);
-                bool parseErr2;
-                AliQqhdJson.AliQqhd aliQqhd = JsonFormat.Str_To_Class<AliQqhdJson.AliQqhd>(qqhdJqway, out parseErr2);
-                if (parseErr2 && aliQqhd != null && aliQqhd.Data != null && aliQqhd.Data.PageList != null && aliQqhd.Data.PageList.Length > 0)
+                string qqhdResponse = request.HttpRequest("http://pub.alimama.com/items/channel/qqhd.json?q=https://item.taobao.com/item.htm?id=" + goods_Id + "&channel=qqhd&toPage=1&sortType=1&perPageSize=10", AliCookie);
+                bool qqhdParsed;
+                AliQqhdJson.AliQqhd aliQqhd = JsonFormat.Str_To_Class<AliQqhdJson.AliQqhd>(qqhdResponse, out qqhdParsed);
+                if (qqhdParsed && aliQqhd != null && aliQqhd.Data != null && aliQqhd.Data.PageList != null && aliQqhd.Data.PageList.Length > 0)
                 {
                     // Campaigns are processed first, so a qqhd row is compared against the best
                     // campaign, with its own third-party share taken off.
@@ -350,7 +350,7 @@ namespace SYDARIX
         /// posts that Id, not the campaign ID. Returns true for an empty ID and false when no
         /// record is found.
         /// </summary>
-        private static bool exitCampaign(string pubCampaignid, string _tb_token_, string pubNicname, MyHttpCookie AliCookie)
+        private static bool exitCampaign(string pubCampaignid, string _tb_token_, string pubNickname, MyHttpCookie AliCookie)
         {
             if (string.IsNullOrEmpty(pubCampaignid))
             {
@@ -373,11 +373,11 @@ namespace SYDARIX
                 {
                     request.SetDefault();
                     //  已通过=2
-                    url = "http://pub.alimama.com/campaign/joinedSpecialCampaigns.json?toPage=" + i + "&status=2&perPageSize=100&t=" + MyConvertClass.UNIX_TIMESTAMP(DateTime.Now) + "&pvid=&_tb_token_=" + _tb_token_ + "&_input_charset=utf-8" + "&nickname=" + HttpUtility.UrlEncode(pubNicname, Encoding.UTF8);
-                    string Str = request.HttpRequest(url, AliCookie);
-                    bool parseErr;
-                    JoinedCampaignsJson.JoinedCampaigns joinedCampaigns = JsonFormat.Str_To_Class<JoinedCampaignsJson.JoinedCampaigns>(Str, out parseErr);
-                    if (parseErr && joinedCampaigns != null && joinedCampaigns.Data != null && joinedCampaigns.Data.Pagelist != null && joinedCampaigns.Data.Pagelist.Length > 0)
+                    url = "http://pub.alimama.com/campaign/joinedSpecialCampaigns.json?toPage=" + i + "&status=2&perPageSize=100&t=" + MyConvertClass.UNIX_TIMESTAMP(DateTime.Now) + "&pvid=&_tb_token_=" + _tb_token_ + "&_input_charset=utf-8" + "&nickname=" + HttpUtility.UrlEncode(pubNickname, Encoding.UTF8);
+                    string response = request.HttpRequest(url, AliCookie);
+                    bool parsed;
+                    JoinedCampaignsJson.JoinedCampaigns joinedCampaigns = JsonFormat.Str_To_Class<JoinedCampaignsJson.JoinedCampaigns>(response, out parsed);
+                    if (parsed && joinedCampaigns != null && joinedCampaigns.Data != null && joinedCampaigns.Data.Pagelist != null && joinedCampaigns.Data.Pagelist.Length > 0)
                     {
                         foreach (JoinedCampaignsJson.Pagelist2 itemsKey in joinedCampaigns.Data.Pagelist)
                         {

@@ -22,11 +22,11 @@ namespace SYDARIX
             string url = "http://203.0.113.10:8080/taoKL/a/goodsInfo/getRobotPassword?RobotPassword=" + robotId;
             MyHttpHelper http = new MyHttpHelper();
             string res = http.httpRequest(url, 0);
-            bool parseErr;
-            InsideGoodsJson _insideJson = JsonFormat.Str_To_Class<InsideGoodsJson>(res, out parseErr);
-            // A true parseErr is taken as a successful parse. Fields are copied only then and only
+            bool parsed;
+            InsideGoodsJson _insideJson = JsonFormat.Str_To_Class<InsideGoodsJson>(res, out parsed);
+            // Fields are copied only after a successful parse and only
             // when an object came back.
-            if (parseErr && _insideJson != null)
+            if (parsed && _insideJson != null)
             {
                 aliGoodsInfo.GoodsID = _insideJson.GoodsId;
                 aliGoodsInfo.GoodsImgUrl = _insideJson.GoodsPic;
@@ -62,10 +62,10 @@ namespace SYDARIX
             string url = "http://203.0.113.10:8080/taoKL/a/goodsInfo/getGoodsInfo?goodsId=" + goodsId;
             MyHttpHelper http = new MyHttpHelper();
             string res = http.httpRequest(url, 0);
-            bool parseErr;
+            bool parsed;
 
-            InsideGoodsJson _insideJson = JsonFormat.Str_To_Class<InsideGoodsJson>(res, out parseErr);
-            if (parseErr && _insideJson != null)
+            InsideGoodsJson _insideJson = JsonFormat.Str_To_Class<InsideGoodsJson>(res, out parsed);
+            if (parsed && _insideJson != null)
             {
                 // The 1990 fallback makes the coupon fail the end-date test below. That happens
                 // when a date is null, shorter than ten characters or not yyyy-MM-dd.

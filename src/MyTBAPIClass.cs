@@ -26,7 +26,7 @@ namespace SYDARIX
         /// <returns></returns>
         public static bool CheckLogin(MyAliInfoClass AliUser)
         {
-            bool flag = false;
+            bool loggedIn = false;
             string returnData = string.Empty;
             MyHttpRequest http = new MyHttpRequest();
             string postdata = "username=" + AliUser.AliNic + "&memberid=" + AliUser.MemberID + "&password=" + MyConvertClass.md5(AliUser.AliNic + "SALT_PLACEHOLDER", 32);
@@ -47,12 +47,12 @@ namespace SYDARIX
                 //检查并更新用户登陆状态
                 if (AliUser.APITime > DateTime.Now)
                 {
-                    flag = true;
+                    loggedIn = true;
                     AliUser.HighAPIIsLogin = true;
                     MainForm._DisLog("更新高佣接口成功");
                 }
             }
-            return flag;
+            return loggedIn;
         }
         #endregion
 
@@ -76,13 +76,13 @@ namespace SYDARIX
             }
             Top.Api.ITopClient client = new Top.Api.DefaultTopClient(APIURL, AppKey, AppSecret);
             Top.Api.Request.WirelessShareTpwdCreateRequest req = new Top.Api.Request.WirelessShareTpwdCreateRequest();
-            Top.Api.Request.WirelessShareTpwdCreateRequest.IsvTpwdInfoDomain obj1 = new Top.Api.Request.WirelessShareTpwdCreateRequest.IsvTpwdInfoDomain();
-            obj1.Ext = "{\"xx\":\"xx\"}";
-            obj1.Logo = logoUrl;
-            obj1.Text = title;
-            obj1.Url = url;
-            obj1.UserId = userId;
-            req.TpwdParam_ = obj1;
+            Top.Api.Request.WirelessShareTpwdCreateRequest.IsvTpwdInfoDomain tpwdInfo = new Top.Api.Request.WirelessShareTpwdCreateRequest.IsvTpwdInfoDomain();
+            tpwdInfo.Ext = "{\"xx\":\"xx\"}";
+            tpwdInfo.Logo = logoUrl;
+            tpwdInfo.Text = title;
+            tpwdInfo.Url = url;
+            tpwdInfo.UserId = userId;
+            req.TpwdParam_ = tpwdInfo;
             Top.Api.Response.WirelessShareTpwdCreateResponse response = client.Execute(req);
             if (response != null && !string.IsNullOrEmpty(response.ErrCode) && response.ErrCode.Equals("7"))
             {
