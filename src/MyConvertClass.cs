@@ -88,7 +88,7 @@ namespace SYDARIX
 				BinaryFormatter binaryFormatter = new BinaryFormatter();
 				binaryFormatter.Serialize(stream, RealObject);
 				stream.Seek(0L, SeekOrigin.Begin);
-				result = (T)((object)binaryFormatter.Deserialize(stream));
+				result = (T)binaryFormatter.Deserialize(stream);
 			}
 			return result;
 		}
@@ -104,13 +104,13 @@ namespace SYDARIX
 		{
 			TimeZone currentTimeZone = TimeZone.CurrentTimeZone;
 			DateTime dateTime = new DateTime(1970, 1, 1);
-			return currentTimeZone.ToLocalTime(dateTime).AddSeconds((double)d);
+			return currentTimeZone.ToLocalTime(dateTime).AddSeconds(d);
 		}
 		public static DateTime ConvertLongDateTime13(long d)
 		{
 			TimeZone currentTimeZone = TimeZone.CurrentTimeZone;
 			DateTime dateTime = new DateTime(1970, 1, 1);
-			return currentTimeZone.ToLocalTime(dateTime).AddMilliseconds((double)d);
+			return currentTimeZone.ToLocalTime(dateTime).AddMilliseconds(d);
 		}
 		public static Image Base64ToImage(string Base64Str)
 		{
@@ -288,9 +288,7 @@ namespace SYDARIX
 			stringBuilder.AppendLine(text);
 			stringBuilder.AppendLine(string.Format("Content-Disposition: form-data; name=\"{0}\"", "lastModifiedDate"));
 			stringBuilder.AppendLine();
-			StringBuilder dateBuilder = stringBuilder;
-			DateTime now = DateTime.Now;
-			dateBuilder.AppendLine(now.ToUniversalTime().ToString("r"));
+			stringBuilder.AppendLine(DateTime.Now.ToUniversalTime().ToString("r"));
 			stringBuilder.AppendLine(text);
 			stringBuilder.AppendLine(string.Format("Content-Disposition: form-data; name=\"{0}\"", "size"));
 			stringBuilder.AppendLine();
@@ -368,9 +366,7 @@ namespace SYDARIX
 			stringBuilder.AppendLine(text);
 			stringBuilder.AppendLine(string.Format("Content-Disposition: form-data; name=\"{0}\"", "lastModifiedDate"));
 			stringBuilder.AppendLine();
-			StringBuilder dateBuilder = stringBuilder;
-			DateTime now = DateTime.Now;
-			dateBuilder.AppendLine(now.ToUniversalTime().ToString("r"));
+			stringBuilder.AppendLine(DateTime.Now.ToUniversalTime().ToString("r"));
 			stringBuilder.AppendLine(text);
 			stringBuilder.AppendLine(string.Format("Content-Disposition: form-data; name=\"{0}\"", "size"));
 			stringBuilder.AppendLine();
@@ -719,11 +715,11 @@ namespace SYDARIX
 			{
 				if (MyUserSettings.User_IntegralUnitMagnitude == 1)
 				{
-					result = m * (decimal)MyUserSettings.User_IntegralRate;
+					result = m * MyUserSettings.User_IntegralRate;
 				}
 				else
 				{
-					result = Math.Floor(m * (decimal)MyUserSettings.User_IntegralRate * (decimal)MyUserSettings.User_IntegralUnitMagnitude) / (decimal)MyUserSettings.User_IntegralUnitMagnitude;
+					result = Math.Floor(m * MyUserSettings.User_IntegralRate * MyUserSettings.User_IntegralUnitMagnitude) / MyUserSettings.User_IntegralUnitMagnitude;
 				}
 			}
 			else
@@ -731,11 +727,11 @@ namespace SYDARIX
 				int magnitude = MyConvertClass.integralUnitMagnitude(integralRate);
 				if (magnitude == 1)
 				{
-					result = m * (decimal)integralRate;
+					result = m * integralRate;
 				}
 				else
 				{
-					result = Math.Floor(m * (decimal)integralRate * (decimal)magnitude) / (decimal)magnitude;
+					result = Math.Floor(m * integralRate * magnitude) / magnitude;
 				}
 			}
 			return result;
@@ -746,11 +742,11 @@ namespace SYDARIX
 			result = default(decimal);
 			if (integralRate < 0)
 			{
-				result = Math.Floor(i / (decimal)MyUserSettings.User_IntegralRate * 100m) / 100m;
+				result = Math.Floor(i / MyUserSettings.User_IntegralRate * 100m) / 100m;
 			}
 			else
 			{
-				result = Math.Floor(i / (decimal)integralRate * 100m) / 100m;
+				result = Math.Floor(i / integralRate * 100m) / 100m;
 			}
 			return result;
 		}
@@ -792,7 +788,7 @@ namespace SYDARIX
 					"&title=",
 					HttpUtility.UrlEncode(title, Encoding.UTF8)
 				}));
-				httpWebRequest.ContentLength = (long)bytes.Length;
+				httpWebRequest.ContentLength = bytes.Length;
 				httpWebRequest.AllowAutoRedirect = false;
 				httpWebRequest.KeepAlive = true;
 				Stream requestStream = httpWebRequest.GetRequestStream();
@@ -874,7 +870,7 @@ namespace SYDARIX
 				httpWebRequest.Method = httpHeader.method;
 				httpWebRequest.ContentType = httpHeader.contentType;
 				byte[] bytes = Encoding.UTF8.GetBytes(text);
-				httpWebRequest.ContentLength = (long)bytes.Length;
+				httpWebRequest.ContentLength = bytes.Length;
 				httpWebRequest.AllowAutoRedirect = false;
 				httpWebRequest.KeepAlive = true;
 				Stream requestStream = httpWebRequest.GetRequestStream();
@@ -1387,7 +1383,7 @@ namespace SYDARIX
 				if (string.IsNullOrEmpty(result) && !Convert.IsDBNull(dr["earningtime"]) && !string.IsNullOrEmpty(dr["earningtime"].ToString()))
 				{
 					DateTime dateTime = Convert.ToDateTime(dr["earningtime"]);
-					dateTime = dateTime.AddDays((double)Convert.ToInt32(dr["FrozenDays"]));
+					dateTime = dateTime.AddDays(Convert.ToInt32(dr["FrozenDays"]));
 					result = dateTime.ToString("yyyy-MM-dd HH:mm:ss");
 				}
 			}
