@@ -34,17 +34,17 @@ namespace SYDARIX
                 DisTxtLog(wxMsg.sender, name, wxMsg.recver, wxMsg.roomchat, wxMsg.src);
 
                 List<string> paramsList = new List<string>();
-                string contentr = wxMsg.src;
+                string content = wxMsg.src;
                 //先取命令
-                string code = GetCommandParams(ref contentr, out paramsList);
+                string code = GetCommandParams(ref content, out paramsList);
 
                 if (string.IsNullOrEmpty(code))
                 {
-                    CheckReplyContent(contentr.Trim(), wxMsg.sender, name, wxMsg.roomchat);
+                    CheckReplyContent(content.Trim(), wxMsg.sender, name, wxMsg.roomchat);
                 }
                 else
                 {
-                    CallWX(code, wxMsg.sender, name, wxMsg.recver, wxMsg.roomchat, contentr, paramsList);
+                    CallWX(code, wxMsg.sender, name, wxMsg.recver, wxMsg.roomchat, content, paramsList);
                 }
             }
             else if (wxMsg.type == 37)
@@ -62,10 +62,10 @@ namespace SYDARIX
         /// <summary>
         /// 检查自动回复内容
         /// </summary>
-        private void CheckReplyContent(string contentr, string sender, string name, string roomchat)
+        private void CheckReplyContent(string content, string sender, string name, string roomchat)
         {
-            bool replyFlg = (string.IsNullOrEmpty(roomchat) && MyUserSettings.User_PrivateQAFlg || !string.IsNullOrEmpty(roomchat) && MyUserSettings.User_GroupQAFlg) && (string.IsNullOrEmpty(MyUserSettings.User_QAResponse) || contentr.StartsWith(MyUserSettings.User_QAResponse));
-            bool tlFlg = (string.IsNullOrEmpty(roomchat) && MyUserSettings.User_TLPrivateQAFlg || !string.IsNullOrEmpty(roomchat) && MyUserSettings.User_TLGroupQAFlg) && (string.IsNullOrEmpty(MyUserSettings.User_TLQAResponse) || contentr.StartsWith(MyUserSettings.User_TLQAResponse));
+            bool replyFlg = (string.IsNullOrEmpty(roomchat) && MyUserSettings.User_PrivateQAFlg || !string.IsNullOrEmpty(roomchat) && MyUserSettings.User_GroupQAFlg) && (string.IsNullOrEmpty(MyUserSettings.User_QAResponse) || content.StartsWith(MyUserSettings.User_QAResponse));
+            bool tlFlg = (string.IsNullOrEmpty(roomchat) && MyUserSettings.User_TLPrivateQAFlg || !string.IsNullOrEmpty(roomchat) && MyUserSettings.User_TLGroupQAFlg) && (string.IsNullOrEmpty(MyUserSettings.User_TLQAResponse) || content.StartsWith(MyUserSettings.User_TLQAResponse));
             string replyContent = string.Empty;
 
             if (replyFlg)
@@ -83,7 +83,7 @@ namespace SYDARIX
 
                 foreach (ReplyContentInfo replyPair in contentlist)
                 {
-                    if (ContentContains(replyPair.Key, contentr.Substring(MyUserSettings.User_QAResponse.Length)))
+                    if (ContentContains(replyPair.Key, content.Substring(MyUserSettings.User_QAResponse.Length)))
                     {
                         replyContent = "@" + name + "\n" + replyPair.ReplyContent;
 
@@ -94,11 +94,11 @@ namespace SYDARIX
             if (string.IsNullOrEmpty(replyContent) && tlFlg)
             {
                 //调用图灵
-                string turingkey = string.Empty, replycontent = string.Empty, replyurl = string.Empty;
+                string turingKey = string.Empty, turingReply = string.Empty, turingUrl = string.Empty;
 
-                if (MyClassTuLing.getTLChat(contentr.Substring(MyUserSettings.User_TLQAResponse.Length), sender, out turingkey, out replycontent, out replyurl))
+                if (MyClassTuLing.getTLChat(content.Substring(MyUserSettings.User_TLQAResponse.Length), sender, out turingKey, out turingReply, out turingUrl))
                 {
-                    replyContent = "@" + name + "\n" + replycontent + (string.IsNullOrEmpty(replyurl) ? "" : "\n" + replyurl);
+                    replyContent = "@" + name + "\n" + turingReply + (string.IsNullOrEmpty(turingUrl) ? "" : "\n" + turingUrl);
                 }
             }
 
@@ -108,109 +108,107 @@ namespace SYDARIX
         /// <summary>
         /// 检查内容包含关系
         /// </summary>
-        private bool ContentContains(string key, string Content)
+        private bool ContentContains(string key, string content)
         {
             bool ret = false;
 
-            string str2 = string.Empty;
-            Match match2 = null;
+            string keyword = string.Empty;
+            Match match = null;
 
-            string _key = key;
-
-            if (_key.EndsWith("开头"))
+            if (key.EndsWith("开头"))
             {
-                match2 = Regex.Match(_key, @"\[(.*?)\]");
-                if (match2 == null || !match2.Success)
+                match = Regex.Match(key, @"\[(.*?)\]");
+                if (match == null || !match.Success)
                 {
                     return ret;
                 }
-                str2 = match2.Value;
-                if (string.IsNullOrEmpty(str2))
+                keyword = match.Value;
+                if (string.IsNullOrEmpty(keyword))
                 {
                     return ret;
                 }
-                str2 = str2.Substring(1, str2.Length - 2);
-                if (string.IsNullOrEmpty(str2))
+                keyword = keyword.Substring(1, keyword.Length - 2);
+                if (string.IsNullOrEmpty(keyword))
                 {
                     return ret;
                 }
 
-                if (str2.EndsWith("数字") && str2.Contains(","))
+                if (keyword.EndsWith("数字") && keyword.Contains(","))
                 {
-                    match2 = Regex.Match(str2, @"\d{1,2}-\d{1,2}");
-                    if (match2 == null || !match2.Success)
+                    match = Regex.Match(keyword, @"\d{1,2}-\d{1,2}");
+                    if (match == null || !match.Success)
                     {
                         return ret;
                     }
-                    str2 = match2.Value;
-                    match2 = Regex.Match(Content, @"^\d{" + str2.Replace("-", ",") + "}");
-                    if (match2 == null || !match2.Success)
+                    keyword = match.Value;
+                    match = Regex.Match(content, @"^\d{" + keyword.Replace("-", ",") + "}");
+                    if (match == null || !match.Success)
                     {
                         return ret;
                     }
-                    str2 = match2.Value;
-                    ret = !string.IsNullOrEmpty(str2);
+                    keyword = match.Value;
+                    ret = !string.IsNullOrEmpty(keyword);
                 }
                 else
                 {
-                    ret = Content.StartsWith(str2);
+                    ret = content.StartsWith(keyword);
                 }
                 return ret;
             }
-            if (_key.EndsWith("包含"))
+            if (key.EndsWith("包含"))
             {
-                match2 = Regex.Match(_key, @"\[(.*?)\]");
-                if (match2 == null || !match2.Success)
+                match = Regex.Match(key, @"\[(.*?)\]");
+                if (match == null || !match.Success)
                 {
                     return ret;
                 }
-                str2 = match2.Value;
-                str2 = str2.Substring(1, str2.Length - 2);
-                if (string.IsNullOrEmpty(str2))
+                keyword = match.Value;
+                keyword = keyword.Substring(1, keyword.Length - 2);
+                if (string.IsNullOrEmpty(keyword))
                 {
                     return ret;
                 }
-                if (str2.EndsWith("数字") && str2.Contains(","))
+                if (keyword.EndsWith("数字") && keyword.Contains(","))
                 {
-                    str2 = Regex.Match(str2, @"\d{1,2}-\d{1,2}").Value;
-                    str2 = Regex.Match(Content, @"\d{" + str2.Replace("-", ",") + "}").Value;
-                    ret = !string.IsNullOrEmpty(str2);
+                    keyword = Regex.Match(keyword, @"\d{1,2}-\d{1,2}").Value;
+                    keyword = Regex.Match(content, @"\d{" + keyword.Replace("-", ",") + "}").Value;
+                    ret = !string.IsNullOrEmpty(keyword);
                 }
                 else
                 {
-                    ret = Content.Contains(str2);
+                    ret = content.Contains(keyword);
                 }
                 return ret;
             }
-            if (_key.EndsWith("结尾"))
+            if (key.EndsWith("结尾"))
             {
-                match2 = Regex.Match(_key, @"\[(.*?)\]");
-                if (match2 == null || !match2.Success)
+                match = Regex.Match(key, @"\[(.*?)\]");
+                if (match == null || !match.Success)
                 {
                     return ret;
                 }
-                str2 = match2.Value;
+                keyword = match.Value;
 
-                if (str2.Contains("数字") && str2.Contains(","))
+                if (keyword.Contains("数字") && keyword.Contains(","))
                 {
-                    str2 = Regex.Match(str2, @"\d{1,2}-\d{1,2}").Value;
-                    str2 = Regex.Match(Content, @"\d{" + str2.Replace("-", ",") + "}$").Value;
-                    ret = !string.IsNullOrEmpty(str2);
+                    keyword = Regex.Match(keyword, @"\d{1,2}-\d{1,2}").Value;
+                    keyword = Regex.Match(content, @"\d{" + keyword.Replace("-", ",") + "}$").Value;
+                    ret = !string.IsNullOrEmpty(keyword);
                 }
                 else
                 {
-                    str2 = str2.Substring(1, str2.Length - 2);
+                    keyword = keyword.Substring(1, keyword.Length - 2);
                 }
 
-                if (string.IsNullOrEmpty(str2))
+                if (string.IsNullOrEmpty(keyword))
                 {
                     return ret;
                 }
 
-                ret = Content.EndsWith(str2);
+                ret = content.EndsWith(keyword);
                 return ret;
             }
-            if (_key == Content)
+            if (key == content)
             {
                 ret = true;
             }
@@ -250,8 +248,8 @@ namespace SYDARIX
         /// <returns></returns>
         private string GetCommandParams(ref string ContentStr, out List<string> paramsList)
         {
-            string str = string.Empty;
-            string sPattern = string.Empty;
+            string code = string.Empty;
+            string pattern = string.Empty;
             string text = string.Empty;
             paramsList = new List<string>();
             Match match = null;
@@ -261,18 +259,18 @@ namespace SYDARIX
                 {
                     continue;
                 }
-                sPattern = pair.Value.Replace("[关键字]", "(.*?)").Replace("[收款姓名]", "(.*?)").Replace("[收款账号]", "(.*?)").Replace("[订单号]", @"(\d{11,20})");
+                pattern = pair.Value.Replace("[关键字]", "(.*?)").Replace("[收款姓名]", "(.*?)").Replace("[收款账号]", "(.*?)").Replace("[订单号]", @"(\d{11,20})");
                 text = ContentStr;
-                match = Regex.Match(text, "^" + sPattern + "$");
+                match = Regex.Match(text, "^" + pattern + "$");
                 if (match == null || (match.Success == false))
                 {
                     text = ContentStr.Trim();
-                    match = Regex.Match(text, "^" + sPattern + "$");
+                    match = Regex.Match(text, "^" + pattern + "$");
                 }
                 if (match == null || (match.Success == false))
                 {
                     text = ContentStr.Replace(" ", string.Empty);
-                    match = Regex.Match(text, "^" + sPattern + "$");
+                    match = Regex.Match(text, "^" + pattern + "$");
                 }
                 if (match.Success && match.Groups.Count > 0)
                 {
@@ -280,59 +278,59 @@ namespace SYDARIX
                     {
                         paramsList.Add(match.Groups[i].Value.Trim());
                     }
-                    str = pair.Name;
+                    code = pair.Name;
                     ContentStr = text;
                     break;
                 }
             }
 
             string jqm = MyConvertClass.findJqm(ContentStr);
-            if (str == "" && !string.IsNullOrEmpty(jqm))
+            if (code == "" && !string.IsNullOrEmpty(jqm))
             {
-                str = "code15";
+                code = "code15";
                 paramsList.Add(jqm);
             }
-            if (str == "" && !string.IsNullOrEmpty(MyConvertClass.findTkl(ContentStr)))
+            if (code == "" && !string.IsNullOrEmpty(MyConvertClass.findTkl(ContentStr)))
             {
-                str = "code10";
+                code = "code10";
                 paramsList.Add(ContentStr);
             }
-            if (str == "" && ContentStr.ToLower().Contains("http") && checkurl(ContentStr))
+            if (code == "" && ContentStr.ToLower().Contains("http") && checkurl(ContentStr))
             {
-                str = "code11";
+                code = "code11";
                 paramsList.Add(ContentStr);
             }
-            if (str == "" && ContentStr.ToLower().Contains("http") && checkVideoUrl(ContentStr))
+            if (code == "" && ContentStr.ToLower().Contains("http") && checkVideoUrl(ContentStr))
             {
-                str = "code12";
+                code = "code12";
                 paramsList.Add(MyConvertClass.SubString(ContentStr, "<url>", "</url>").Replace("<url>", "").Replace("</url>", ""));
             }
-            if (str == "" && ContentStr.StartsWith("通过提现") && MyUserSettings.User_WithdrawToAdmin && !string.IsNullOrEmpty(MyUserSettings.User_AdminWxid))
+            if (code == "" && ContentStr.StartsWith("通过提现") && MyUserSettings.User_WithdrawToAdmin && !string.IsNullOrEmpty(MyUserSettings.User_AdminWxid))
             {
                 string param = ContentStr.TrimStart("通过提现".ToCharArray()).Trim();
                 int WithdrawNumber = 0;
                 if (Int32.TryParse(param, out WithdrawNumber))
                 {
-                    str = "code13";
+                    code = "code13";
                     paramsList.Add(param);
                 }
             }
-            if (str == "" && ContentStr.StartsWith("拒绝提现") && MyUserSettings.User_WithdrawToAdmin && !string.IsNullOrEmpty(MyUserSettings.User_AdminWxid))
+            if (code == "" && ContentStr.StartsWith("拒绝提现") && MyUserSettings.User_WithdrawToAdmin && !string.IsNullOrEmpty(MyUserSettings.User_AdminWxid))
             {
                 string param = ContentStr.TrimStart("拒绝提现".ToCharArray()).Trim();
                 int WithdrawNumber = 0;
                 if (Int32.TryParse(param, out WithdrawNumber))
                 {
-                    str = "code14";
+                    code = "code14";
                     paramsList.Add(param);
                 }
             }
-            if (str == "" && ContentStr.ToLower().Contains("http") && checkJdUrl(ContentStr))
+            if (code == "" && ContentStr.ToLower().Contains("http") && checkJdUrl(ContentStr))
             {
-                str = "code16";
+                code = "code16";
                 paramsList.Add(ContentStr);
             }
-            return str;
+            return code;
         }
 
         private bool checkurl(string ContentStr)
@@ -565,10 +563,10 @@ namespace SYDARIX
                     return;
                 }
 
-                decimal isMoney = 0;//绑定成功后，赠送金额
-                int isGoods = 0;    //绑定成功后，赠送物品总数
+                decimal lastPrice = 0;//绑定成功后，赠送金额
+                int goodsNum = 0;    //绑定成功后，赠送物品总数
 
-                decimal __Commission = 0;
+                decimal commission = 0;
                 bool pay = false;
 
                 string msg = string.Empty;
@@ -632,15 +630,15 @@ namespace SYDARIX
                         }
                     }
 
-                    if (MySQLiteHelper.bindOrder(ds.Tables[0].Rows, sender, roomchat, out isMoney, out isGoods, out __Commission, out pay))
+                    if (MySQLiteHelper.bindOrder(ds.Tables[0].Rows, sender, roomchat, out lastPrice, out goodsNum, out commission, out pay))
                     {
                         if (pay)
                         {
-                            msg = MyUserSettings.User_OrderTishiyu.Find(c => c.id == 16).prompt.Replace("[昵称]", name).Replace("[订单号]", src).Replace("[券后价格]", isMoney.ToString()).Replace("[商品数]", isGoods.ToString()).Replace("\r\n", "\n");
+                            msg = MyUserSettings.User_OrderTishiyu.Find(c => c.id == 16).prompt.Replace("[昵称]", name).Replace("[订单号]", src).Replace("[券后价格]", lastPrice.ToString()).Replace("[商品数]", goodsNum.ToString()).Replace("\r\n", "\n");
                         }
                         else
                         {
-                            msg = MyUserSettings.User_OrderTishiyu.Find(c => c.id == 6).prompt.Replace("[昵称]", name).Replace("[订单号]", src).Replace("[券后价格]", isMoney.ToString()).Replace("[商品数]", isGoods.ToString()).Replace("[返利金额]", MyConvertClass.mTOi(__Commission, -1).ToString()).Replace("[积分名称]", MyUserSettings.User_IntegralName).Replace("\r\n", "\n");
+                            msg = MyUserSettings.User_OrderTishiyu.Find(c => c.id == 6).prompt.Replace("[昵称]", name).Replace("[订单号]", src).Replace("[券后价格]", lastPrice.ToString()).Replace("[商品数]", goodsNum.ToString()).Replace("[返利金额]", MyConvertClass.mTOi(commission, -1).ToString()).Replace("[积分名称]", MyUserSettings.User_IntegralName).Replace("\r\n", "\n");
                         }
                     }
                     else
@@ -1004,17 +1002,17 @@ namespace SYDARIX
                     int myroomchatIndex = MainForm.wxHelper.myRoomChatlist.FindIndex(r => r.roomID.Equals(roomchat));
                     string superName = src.Substring(1, src.IndexOf("\"邀请") - 1);
                     string superAccount = "";
-                    MyRoomChatMemberclass superAccount_pair = new MyRoomChatMemberclass();
+                    MyRoomChatMemberclass superMember = new MyRoomChatMemberclass();
                     try
                     {
-                        superAccount_pair = MainForm.wxHelper.myRoomChatlist[myroomchatIndex].members.Find(member => member.name.Equals(superName)) ?? superAccount_pair;
+                        superMember = MainForm.wxHelper.myRoomChatlist[myroomchatIndex].members.Find(member => member.name.Equals(superName)) ?? superMember;
                     }
                     catch { }
 
-                    if (!string.IsNullOrEmpty(superAccount_pair.id))
+                    if (!string.IsNullOrEmpty(superMember.id))
                     {
-                        superAccount = superAccount_pair.id;
-                        this.newMember(superAccount_pair.id, superAccount_pair.name, roomchat, out drSend);
+                        superAccount = superMember.id;
+                        this.newMember(superMember.id, superMember.name, roomchat, out drSend);
                     }
 
                     List<string> directlylist = new List<string>();
@@ -1196,11 +1194,11 @@ namespace SYDARIX
 
             string nowtime = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
 
-            string namesql = "update sydarix_member set Freeze = " + Freeze + ",ResidualIntegral = " + ResidualIntegral + " where Account ='" + sender.Replace("'", "''") + "'";
+            string memberSql = "update sydarix_member set Freeze = " + Freeze + ",ResidualIntegral = " + ResidualIntegral + " where Account ='" + sender.Replace("'", "''") + "'";
             string wsql = "insert into sydarix_withdraw values (null,'" + sender.Replace("'", "''") + "','" + roomchat.Replace("'", "''") + "'," + money + "," + MyUserSettings.User_IntegralRate + ",1,null,null,'" + nowtime + "')";
             string fundchangesql = "insert into sydarix_fundchange values (null,'" + sender.Replace("'", "''") + "','" + ds.Tables[0].Rows[0]["NickName"].ToString().Replace("'", "''") + "','-" + money + "'," + MyUserSettings.User_IntegralRate + ",'提现冻结','" + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "')";
 
-            if (MySQLiteHelper.tableUpd(new List<string>() { namesql, wsql, fundchangesql }))
+            if (MySQLiteHelper.tableUpd(new List<string>() { memberSql, wsql, fundchangesql }))
             {
                 msgStr = MyUserSettings.User_CMDTishiyu.Find(c => c.id == 7).prompt.Replace("[提现金额]", money.ToString()).Replace("[积分名称]", MyUserSettings.User_IntegralName).Replace("[提现提交时间]", nowtime).Replace("\r\n", "\n");
 
@@ -1244,16 +1242,16 @@ namespace SYDARIX
             {
                 int subordinate_sum;
                 decimal subordinate_deduct_all;
-                int subordinate_first_numbe;
+                int subordinate_first_number;
                 decimal subordinate_deduct_first_all;
-                int subordinate_second_numbe;
+                int subordinate_second_number;
                 decimal subordinate_deduct_second_all;
                 decimal subordinate_deduct_toDay;
                 decimal subordinate_deduct_month_all;
 
-                MySQLiteHelper.getSubordinate(sender, out subordinate_sum, out subordinate_deduct_all, out subordinate_first_numbe, out subordinate_deduct_first_all, out subordinate_second_numbe, out subordinate_deduct_second_all, out subordinate_deduct_toDay, out subordinate_deduct_month_all);
+                MySQLiteHelper.getSubordinate(sender, out subordinate_sum, out subordinate_deduct_all, out subordinate_first_number, out subordinate_deduct_first_all, out subordinate_second_number, out subordinate_deduct_second_all, out subordinate_deduct_toDay, out subordinate_deduct_month_all);
 
-                string msg = MyUserSettings.User_CMDTishiyu.Find(c => c.id == 5).prompt.Replace("[昵称]", name).Replace("[下级总数]", subordinate_sum.ToString()).Replace("[总共提成]", subordinate_deduct_all.ToString()).Replace("[一级总数]", subordinate_first_numbe.ToString()).Replace("[一级提成]", subordinate_deduct_first_all.ToString()).Replace("[二级总数]", subordinate_second_numbe.ToString()).Replace("[二级提成]", subordinate_deduct_second_all.ToString()).Replace("[今日下级提成]", subordinate_deduct_toDay.ToString()).Replace("[本月下级提成]", subordinate_deduct_month_all.ToString()).Replace("\r\n", "\n");
+                string msg = MyUserSettings.User_CMDTishiyu.Find(c => c.id == 5).prompt.Replace("[昵称]", name).Replace("[下级总数]", subordinate_sum.ToString()).Replace("[总共提成]", subordinate_deduct_all.ToString()).Replace("[一级总数]", subordinate_first_number.ToString()).Replace("[一级提成]", subordinate_deduct_first_all.ToString()).Replace("[二级总数]", subordinate_second_number.ToString()).Replace("[二级提成]", subordinate_deduct_second_all.ToString()).Replace("[今日下级提成]", subordinate_deduct_toDay.ToString()).Replace("[本月下级提成]", subordinate_deduct_month_all.ToString()).Replace("\r\n", "\n");
 
                 MainForm.wxHelper.SendMsg(sender, msg);
             }
@@ -1266,17 +1264,17 @@ namespace SYDARIX
 
                 int countSub = 0; int countSave = 0; int countdead = 0;
 
-                MyRoomChatclass mroom = MainForm.wxHelper.myRoomChatlist.Find(c => c.roomID.Equals(roomchat));
+                MyRoomChatclass room = MainForm.wxHelper.myRoomChatlist.Find(c => c.roomID.Equals(roomchat));
 
                 if (ds != null && ds.Tables.Count != 0 && ds.Tables[0].Rows.Count != 0)
                 {
                     countSub = ds.Tables[0].Rows.Count;
 
-                    if (mroom != null)
+                    if (room != null)
                     {
                         foreach (DataRow dr in ds.Tables[0].Rows)
                         {
-                            if (mroom.members.Exists(c => c.id.Equals(dr["Account"].ToString())))
+                            if (room.members.Exists(c => c.id.Equals(dr["Account"].ToString())))
                             {
                                 countSave++;
                             }
@@ -1299,10 +1297,10 @@ namespace SYDARIX
         /// </summary>
         private void orderInquiry(string sender, string name, string roomchat)
         {
-            int Doyesterday = 0; int alldayNum = 0; int DoMonth = 0; int DolastMonth = 0;
-            MySQLiteHelper.orderInquiry(sender, out Doyesterday, out alldayNum, out DoMonth, out DolastMonth);
+            int todayCount = 0; int yesterdayCount = 0; int monthCount = 0; int lastMonthCount = 0;
+            MySQLiteHelper.orderInquiry(sender, out todayCount, out yesterdayCount, out monthCount, out lastMonthCount);
 
-            string msg = MyUserSettings.User_CMDTishiyu.Find(c => c.id == 12).prompt.Replace("[昵称]", name).Replace("[今日订单]", Doyesterday.ToString()).Replace("[昨日订单]", alldayNum.ToString()).Replace("[本月订单]", DoMonth.ToString()).Replace("[上月订单]", DolastMonth.ToString()).Replace("[订单记录]", MyConvertClass.GetOrderRecordUrl(sender, name)).Replace("\r\n", "\n");
+            string msg = MyUserSettings.User_CMDTishiyu.Find(c => c.id == 12).prompt.Replace("[昵称]", name).Replace("[今日订单]", todayCount.ToString()).Replace("[昨日订单]", yesterdayCount.ToString()).Replace("[本月订单]", monthCount.ToString()).Replace("[上月订单]", lastMonthCount.ToString()).Replace("[订单记录]", MyConvertClass.GetOrderRecordUrl(sender, name)).Replace("\r\n", "\n");
 
             MainForm.wxHelper.SendMsg(string.IsNullOrEmpty(roomchat) ? sender : roomchat, msg);
         }
@@ -1313,22 +1311,22 @@ namespace SYDARIX
         private void personalInfo(string sender, string name, string roomchat)
         {
             int ordersum; //总订单
-            int NoEmo; //未结算总数
-            decimal NoMoney;//未结算金额
-            int fmcount; //冻结单子
-            decimal fmmoney;//冻结金额
-            decimal nmonChang;//当前账户余额
-            decimal DoWithdrAmon;//正在提现
-            decimal AlreaWithAmon;//提现总额
+            int unsettledCount; //未结算总数
+            decimal unsettledCommission;//未结算金额
+            int frozenCount; //冻结单子
+            decimal frozenCommission;//冻结金额
+            decimal balance;//当前账户余额
+            decimal withdrawingAmount;//正在提现
+            decimal withdrawnAmount;//提现总额
             string usergroup; //用户组名
-            decimal mtMon; //总佣金
+            decimal totalCommission; //总佣金
             int subordinate_sum; //下级总数
             decimal subordinate_deduct_all; //总共提成
-            string mtsitaurl = string.Empty; //收款账号
+            string collectionAccount = string.Empty; //收款账号
 
-            MySQLiteHelper.personalInfo(sender, out ordersum, out NoEmo, out NoMoney, out fmcount, out fmmoney, out nmonChang, out DoWithdrAmon, out AlreaWithAmon, out usergroup, out mtMon, out subordinate_sum, out subordinate_deduct_all, out mtsitaurl);
+            MySQLiteHelper.personalInfo(sender, out ordersum, out unsettledCount, out unsettledCommission, out frozenCount, out frozenCommission, out balance, out withdrawingAmount, out withdrawnAmount, out usergroup, out totalCommission, out subordinate_sum, out subordinate_deduct_all, out collectionAccount);
 
-            string msg = MyUserSettings.User_CMDTishiyu.Find(c => c.id == 6).prompt.Replace("[昵称]", name).Replace("[订单总数]", ordersum.ToString()).Replace("[未结算总数]", NoEmo.ToString()).Replace("[未结算佣金]", MyConvertClass.mTOi(NoMoney, -1).ToString()).Replace("[积分名称]", MyUserSettings.User_IntegralName).Replace("[冻结单子]", fmcount.ToString()).Replace("[冻结金额]", MyConvertClass.mTOi(fmmoney, -1).ToString()).Replace("[当前余额]", nmonChang.ToString()).Replace("[正在提现]", DoWithdrAmon.ToString()).Replace("[总共提现]", AlreaWithAmon.ToString()).Replace("[用户组名]", usergroup).Replace("[总佣金]", MyConvertClass.iTOm(mtMon, -1).ToString()).Replace("[下级总数]", subordinate_sum.ToString()).Replace("[总共提成]", subordinate_deduct_all.ToString()).Replace("[收款账号]", mtsitaurl).Replace("[订单记录]", MyConvertClass.GetOrderRecordUrl(sender, name)).Replace("\r\n", "\n");
+            string msg = MyUserSettings.User_CMDTishiyu.Find(c => c.id == 6).prompt.Replace("[昵称]", name).Replace("[订单总数]", ordersum.ToString()).Replace("[未结算总数]", unsettledCount.ToString()).Replace("[未结算佣金]", MyConvertClass.mTOi(unsettledCommission, -1).ToString()).Replace("[积分名称]", MyUserSettings.User_IntegralName).Replace("[冻结单子]", frozenCount.ToString()).Replace("[冻结金额]", MyConvertClass.mTOi(frozenCommission, -1).ToString()).Replace("[当前余额]", balance.ToString()).Replace("[正在提现]", withdrawingAmount.ToString()).Replace("[总共提现]", withdrawnAmount.ToString()).Replace("[用户组名]", usergroup).Replace("[总佣金]", MyConvertClass.iTOm(totalCommission, -1).ToString()).Replace("[下级总数]", subordinate_sum.ToString()).Replace("[总共提成]", subordinate_deduct_all.ToString()).Replace("[收款账号]", collectionAccount).Replace("[订单记录]", MyConvertClass.GetOrderRecordUrl(sender, name)).Replace("\r\n", "\n");
 
             MainForm.wxHelper.SendMsg(string.IsNullOrEmpty(roomchat) ? sender : roomchat, msg);
         }

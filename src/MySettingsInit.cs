@@ -30,7 +30,7 @@ namespace SYDARIX
             MyUserSettings.User_BindAlipaySendMin = MyDefaultData.Def_BindAlipaySendMin;
             MyUserSettings.User_BindAlipaySendMax = MyDefaultData.Def_BindAlipaySendMax;
             MyUserSettings.User_WithdrawIsInteger = MyDefaultData.Def_WithdrawIsInteger;
-            MyUserSettings.User_WithdrawMin = (decimal)MyDefaultData.Def_WithdrawMin;
+            MyUserSettings.User_WithdrawMin = MyDefaultData.Def_WithdrawMin;
             MyUserSettings.User_WithdrawAnyTime = MyDefaultData.Def_WithdrawAnyTime;
             MyUserSettings.User_WithdrawMonthly21 = MyDefaultData.Def_WithdrawMonthly21;
             MyUserSettings.User_FristSignSendMax = MyDefaultData.Def_FristSignSendMax;
