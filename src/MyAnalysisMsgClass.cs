@@ -843,29 +843,29 @@ namespace SYDARIX
                         MainForm.wxHelper.SendMsg(string.IsNullOrEmpty(roomid) ? account : roomid, msg);
 
                         //恢复操作
-                        decimal num_w = Convert.ToDecimal(ds.Tables[0].Rows[0]["Amount"]);
+                        decimal withdrawAmount = Convert.ToDecimal(ds.Tables[0].Rows[0]["Amount"]);
                         decimal ResidualIntegral = Convert.ToDecimal(ds.Tables[0].Rows[0]["ResidualIntegral"]);
                         decimal Freeze = Convert.ToDecimal(ds.Tables[0].Rows[0]["Freeze"]);
                         int IntegralRate_w = Convert.ToInt32(ds.Tables[0].Rows[0]["IntegralRate_w"]);
                         int IntegralRate_m = Convert.ToInt32(ds.Tables[0].Rows[0]["IntegralRate_m"]);
 
-                        decimal num = 0;
+                        decimal unfrozenAmount = 0;
 
                         if (IntegralRate_w == IntegralRate_m)
                         {
-                            num = num_w;
+                            unfrozenAmount = withdrawAmount;
                         }
                         else
                         {
-                            num = MyConvertClass.mTOi(MyConvertClass.iTOm(num_w, IntegralRate_w), IntegralRate_m);
+                            unfrozenAmount = MyConvertClass.mTOi(MyConvertClass.iTOm(withdrawAmount, IntegralRate_w), IntegralRate_m);
                         }
 
-                        Freeze = Freeze - num;
-                        ResidualIntegral = ResidualIntegral + num;
+                        Freeze = Freeze - unfrozenAmount;
+                        ResidualIntegral = ResidualIntegral + unfrozenAmount;
 
-                        if (MySQLiteHelper.tableUpd("update sydarix_member set Freeze = " + Freeze + ", ResidualIntegral = " + ResidualIntegral + " where Account = '" + account.Replace("'", "''") + "' and Freeze >= " + num))
+                        if (MySQLiteHelper.tableUpd("update sydarix_member set Freeze = " + Freeze + ", ResidualIntegral = " + ResidualIntegral + " where Account = '" + account.Replace("'", "''") + "' and Freeze >= " + unfrozenAmount))
                         {
-                            string NumStr = "+" + num;
+                            string NumStr = "+" + unfrozenAmount;
 
                             if (MyTableFundchange.add(account, "", NumStr, "提现失败解除冻结", IntegralRate_m) == false)
                             {
@@ -942,8 +942,8 @@ namespace SYDARIX
         /// </summary>
         private void CheckVerifyMsg(string sender, string src)
         {
-            DataRow sdr = null;
-            DataRow drsend = null;
+            DataRow drNewMember = null;
+            DataRow drSend = null;
 
             if (!sender.Equals("fmessage")) { return; }
 
@@ -969,10 +969,10 @@ namespace SYDARIX
                     catch { }
                 }
 
-                newMember(superAccount, superName, "", out drsend);
+                newMember(superAccount, superName, "", out drSend);
             }
 
-            if ((!MySQLiteHelper.recordExist("select count(*) from sydarix_member where Account ='" + myWxInfo.wxid.Replace("'", "''") + "'")) && newMember(myWxInfo.wxid, myWxInfo.name, "", out sdr, superAccount))
+            if ((!MySQLiteHelper.recordExist("select count(*) from sydarix_member where Account ='" + myWxInfo.wxid.Replace("'", "''") + "'")) && newMember(myWxInfo.wxid, myWxInfo.name, "", out drNewMember, superAccount))
             {
                 string msgstr = MyUserSettings.User_CMDTishiyu.Find(c => c.id == 18).prompt.Replace("[昵称]", myWxInfo.name).Replace("[一级提成]", MyUserSettings.User_FirstRate.ToString()).Replace("\r\n", "\n");
                 if (!string.IsNullOrEmpty(superAccount))
@@ -1195,10 +1195,10 @@ namespace SYDARIX
             string nowtime = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
 
             string memberSql = "update sydarix_member set Freeze = " + Freeze + ",ResidualIntegral = " + ResidualIntegral + " where Account ='" + sender.Replace("'", "''") + "'";
-            string wsql = "insert into sydarix_withdraw values (null,'" + sender.Replace("'", "''") + "','" + roomchat.Replace("'", "''") + "'," + money + "," + MyUserSettings.User_IntegralRate + ",1,null,null,'" + nowtime + "')";
+            string withdrawSql = "insert into sydarix_withdraw values (null,'" + sender.Replace("'", "''") + "','" + roomchat.Replace("'", "''") + "'," + money + "," + MyUserSettings.User_IntegralRate + ",1,null,null,'" + nowtime + "')";
             string fundchangesql = "insert into sydarix_fundchange values (null,'" + sender.Replace("'", "''") + "','" + ds.Tables[0].Rows[0]["NickName"].ToString().Replace("'", "''") + "','-" + money + "'," + MyUserSettings.User_IntegralRate + ",'提现冻结','" + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "')";
 
-            if (MySQLiteHelper.tableUpd(new List<string>() { memberSql, wsql, fundchangesql }))
+            if (MySQLiteHelper.tableUpd(new List<string>() { memberSql, withdrawSql, fundchangesql }))
             {
                 msgStr = MyUserSettings.User_CMDTishiyu.Find(c => c.id == 7).prompt.Replace("[提现金额]", money.ToString()).Replace("[积分名称]", MyUserSettings.User_IntegralName).Replace("[提现提交时间]", nowtime).Replace("\r\n", "\n");
 
@@ -1365,7 +1365,7 @@ namespace SYDARIX
                 }
             }
 
-            bool flg = probability(Convert.ToInt32(ds.Tables[0].Rows[0]["SignCount"]) + 1, out red);
+            bool grabbed = probability(Convert.ToInt32(ds.Tables[0].Rows[0]["SignCount"]) + 1, out red);
 
             if (Convert.ToInt32(ds.Tables[0].Rows[0]["SignNum"]) > 0)
             {
@@ -1376,7 +1376,7 @@ namespace SYDARIX
 
             int SignCount = Convert.ToInt32(ds.Tables[0].Rows[0]["SignCount"]) + 1;
 
-            if (flg)
+            if (grabbed)
             {
                 MyTableFundchange.add(sender, name, "+" + red, "抢红包", -1);
 
@@ -1396,7 +1396,7 @@ namespace SYDARIX
             MainForm.wxHelper.SendMsg(string.IsNullOrEmpty(roomchat) ? sender : roomchat, add);
         }
 
-        private bool probability(int num, out decimal red)
+        private bool probability(int signCount, out decimal red)
         {
             bool ret = false;
 
@@ -1404,12 +1404,12 @@ namespace SYDARIX
 
             Random ran = new Random();
 
-            if (num == 1)
+            if (signCount == 1)
             {
                 red = MyConvertClass.mTOi(Convert.ToDecimal(ran.Next(1, (int)Math.Floor(MyConvertClass.iTOm(MyUserSettings.User_FristSignSendMax, -1) * 100))) / 100, -1);
                 ret = true;
             }
-            else if (MyUserSettings.User_SignArea1 != 0 && num < MyUserSettings.User_SignArea1)
+            else if (MyUserSettings.User_SignArea1 != 0 && signCount < MyUserSettings.User_SignArea1)
             {
                 if (ran.Next(1, 100) <= MyUserSettings.User_SignArea1Rate)
                 {
@@ -1417,7 +1417,7 @@ namespace SYDARIX
                     ret = true;
                 }
             }
-            else if (MyUserSettings.User_SignArea2 != 0 && num < MyUserSettings.User_SignArea2)
+            else if (MyUserSettings.User_SignArea2 != 0 && signCount < MyUserSettings.User_SignArea2)
             {
                 if (ran.Next(1, 100) <= MyUserSettings.User_SignArea2Rate)
                 {
@@ -1425,7 +1425,7 @@ namespace SYDARIX
                     ret = true;
                 }
             }
-            else if (MyUserSettings.User_SignArea3 != 0 && num < MyUserSettings.User_SignArea3)
+            else if (MyUserSettings.User_SignArea3 != 0 && signCount < MyUserSettings.User_SignArea3)
             {
                 if (ran.Next(1, 100) <= MyUserSettings.User_SignArea3Rate)
                 {

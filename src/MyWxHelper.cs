@@ -84,12 +84,11 @@ namespace SYDARIX
                 }
                 foreach (MyWxMsgclass msg in ret["msgs"].ToObject<List<MyWxMsgclass>>())
                 {
-                    MyWxMsgclass m = msg;
                     new Thread(() =>
                     {
                         try
                         {
-                            OnMessage(m);
+                            OnMessage(msg);
                         }
                         catch (Exception ex)
                         {

@@ -34,38 +34,38 @@ def show(entry):
 
 
 def main():
-    ap = argparse.ArgumentParser(description='post a message to the chat helper stand-in and print the replies')
-    ap.add_argument('--from', dest='sender', help='sender wxid ("fmessage" for type 37 by default)')
-    ap.add_argument('--room', default='', help='room ID (e.g. 1234567@chatroom) for a group message')
-    ap.add_argument('--type', type=int, default=1, help='1 text, 37 friend request, 10000 system message')
-    ap.add_argument('--source', default='', help='type 37: wxid of the friend who shared the card (inviter)')
-    ap.add_argument('--wait', type=float, default=8, help='seconds to collect replies (default 8)')
-    ap.add_argument('--sent', action='store_true', help='print everything sent so far and exit')
-    ap.add_argument('text', nargs='?', default='')
-    a = ap.parse_args()
-    if a.sent:
-        for e in call('sent?since=0')['sent']:
-            show(e)
+    parser = argparse.ArgumentParser(description='post a message to the chat helper stand-in and print the replies')
+    parser.add_argument('--from', dest='sender', help='sender wxid ("fmessage" for type 37 by default)')
+    parser.add_argument('--room', default='', help='room ID (e.g. 1234567@chatroom) for a group message')
+    parser.add_argument('--type', type=int, default=1, help='1 text, 37 friend request, 10000 system message')
+    parser.add_argument('--source', default='', help='type 37: wxid of the friend who shared the card (inviter)')
+    parser.add_argument('--wait', type=float, default=8, help='seconds to collect replies (default 8)')
+    parser.add_argument('--sent', action='store_true', help='print everything sent so far and exit')
+    parser.add_argument('text', nargs='?', default='')
+    args = parser.parse_args()
+    if args.sent:
+        for entry in call('sent?since=0')['sent']:
+            show(entry)
         return 0
-    sender, src = a.sender, a.text
-    if a.type == 37 and not src.lstrip().startswith('<'):
+    sender, src = args.sender, args.text
+    if args.type == 37 and not src.lstrip().startswith('<'):
         # build the friend request XML from --from (new friend) and the text (nickname)
         src = '<msg fromusername=%s encryptusername=%s fromnickname=%s alias="" ticket="v2_stub" ' \
               'bigheadimgurl="" sourceusername=%s sourcenickname="" scene="14" />' % (
-                  quoteattr(sender or ''), quoteattr('v1_' + (sender or '')), quoteattr(src), quoteattr(a.source))
+                  quoteattr(sender or ''), quoteattr('v1_' + (sender or '')), quoteattr(src), quoteattr(args.source))
         sender = 'fmessage'
     if not sender:
-        ap.error('--from is needed')
+        parser.error('--from is needed')
     mark = call('sent?since=%d' % (1 << 62))['next']
-    ret = call('post', {'type': a.type, 'sender': sender, 'roomchat': a.room, 'src': src})
+    ret = call('post', {'type': args.type, 'sender': sender, 'roomchat': args.room, 'src': src})
     if not ret.get('ok'):
         print('post refused: %s' % ret.get('error'), file=sys.stderr)
         return 1
-    end = time.time() + a.wait
+    end = time.time() + args.wait
     while time.time() < end:
         got = call('sent?since=%d' % mark)
-        for e in got['sent']:
-            show(e)
+        for entry in got['sent']:
+            show(entry)
         mark = got['next']
         time.sleep(0.3)
     return 0
