@@ -1494,11 +1494,11 @@ namespace SYDARIX
 
                     if (!string.IsNullOrEmpty(userGroupPid))
                     {
-                        foreach (UserGuide oneAdzone in AliUser.UserGuides)
+                        foreach (UserGuide guide in AliUser.UserGuides)
                         {
-                            foreach (UserAdzone twoAdzone in oneAdzone.Adzones)
+                            foreach (UserAdzone adzone in guide.Adzones)
                             {
-                                if (twoAdzone.Pid == userGroupPid)
+                                if (adzone.Pid == userGroupPid)
                                 {
                                     return userGroupPid;
                                 }
