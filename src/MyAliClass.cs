@@ -68,7 +68,7 @@ namespace SYDARIX
             // dates); -59 covers 60 dates.
             int day = -14;
             // Starts true, so a program started during hour 4 still gets one 60-day run that day.
-            bool ExcuteFlg = true;  //是否执行4点的订单同步标识符
+            bool ExecuteFlg = true;  //是否执行4点的订单同步标识符
             while (!MainForm.Stop)
             {
                 Thread.Sleep(100);
@@ -114,16 +114,16 @@ namespace SYDARIX
                     {
                         // Hour 5 re-arms the flag. The 60-day run at hour 4 therefore fires at
                         // most once per 4-to-5 cycle, whatever the interval length.
-                        ExcuteFlg = true;
+                        ExecuteFlg = true;
                     }
 
-                    // 判断是否需要执行4点的订单同步   执行过后ExcuteFlg标识符置为false ，防止在这个小时内多次执行。
-                    if ( MyUserSettings.User_AM4OrderFor60Days && DateTime.Now.Hour == 4 && ExcuteFlg)
+                    // 判断是否需要执行4点的订单同步   执行过后ExecuteFlg标识符置为false ，防止在这个小时内多次执行。
+                    if ( MyUserSettings.User_AM4OrderFor60Days && DateTime.Now.Hour == 4 && ExecuteFlg)
                     {
                         // Checked after the manual request, and either trigger gives the same -59
                         // run.
                         day = -59;
-                        ExcuteFlg = false;
+                        ExecuteFlg = false;
                         mytime = -1;
                     }
 
@@ -158,7 +158,7 @@ namespace SYDARIX
             List<MyOrder> listMyOrder = new List<MyOrder>();
             // The second-level timestamp plus MemberID keeps the two accounts' order files apart.
             String str_orderExcelFileName = MainForm.downloadpath + "\\TaokeDetail" + DateTime.Now.ToString("yyyyMMddHHmmss") + AliUser.MemberID + ".xls";
-            String str_refunfExcelFileName = "";
+            String str_refundExcelFileName = "";
             //2.2 根据URI生成对应的excel表单(只能一次生成一个表单)
             String Url = "https://pub.alimama.com/report/getTbkPaymentDetails.json?queryType=1&payStatus=&DownloadID=DOWNLOAD_REPORT_INCOME_NEW&startTime=" + StartTime + "&endTime=" + EndTime;
 
@@ -179,14 +179,14 @@ namespace SYDARIX
             {
                 // The refund report is fetched only when the order report produced orders.
                 List<RefundOrder> refundorderList = new List<RefundOrder>();
-                str_refunfExcelFileName = MainForm.downloadpath + "\\TaokeRefundDetailReport" + DateTime.Now.ToString("yyyyMMddHHmmss") + AliUser.MemberID + ".xls";
-                string Url2 = "https://pub.alimama.com/report/getNewTbkRefundPaymentDetails.json?refundType=1&searchType=1&DownloadID=DOWNLOAD_EXPORT_CPSPAYMENT_REFUND_OVERVIEW&startTime=" + StartTime + "&endTime=" + EndTime;
-                if (exceldownload(Url2, str_refunfExcelFileName, AliUser.AliCookie.CookieStr))
+                str_refundExcelFileName = MainForm.downloadpath + "\\TaokeRefundDetailReport" + DateTime.Now.ToString("yyyyMMddHHmmss") + AliUser.MemberID + ".xls";
+                string refundUrl = "https://pub.alimama.com/report/getNewTbkRefundPaymentDetails.json?refundType=1&searchType=1&DownloadID=DOWNLOAD_EXPORT_CPSPAYMENT_REFUND_OVERVIEW&startTime=" + StartTime + "&endTime=" + EndTime;
+                if (exceldownload(refundUrl, str_refundExcelFileName, AliUser.AliCookie.CookieStr))
                 {
                     // Rows from both refund reports collect in tableRefundList, which is saved to
                     // the refund table. refundorderList holds only the rows used for status
                     // marking.
-                    refundorderList = readRefundfile(str_refunfExcelFileName, AliUser.AliNic ,ref tableRefundList );
+                    refundorderList = readRefundfile(str_refundExcelFileName, AliUser.AliNic ,ref tableRefundList );
                 }
                 else {
                     refundorderList = null;
@@ -200,7 +200,7 @@ namespace SYDARIX
             List<MyOrder> listMyOrder_taokeTK3 = new List<MyOrder>();
 
             String str_orderExcelFileName_taokeTK3 = MainForm.downloadpath + "\\TaokeIsvDetail" + DateTime.Now.ToString("yyyyMMddHHmmss") + AliUser.MemberID + ".xls";
-            String str_refunfExcelFileName_taokeTK3 = "";
+            String str_refundExcelFileName_taokeTK3 = "";
             //3.2 根据URI生成对应的excel表单(只能一次生成一个表单)
             String Url_taokeTK3 = "https://pub.alimama.com/report/getTbkThirdPaymentDetails.json?queryType=2&payStatus=&DownloadID=DOWNLOAD_REPORT_TK3_PUB&startTime=" + StartTime + "&endTime=" + EndTime;
             if (exceldownload(Url_taokeTK3, str_orderExcelFileName_taokeTK3, AliUser.AliCookie.CookieStr))
@@ -219,10 +219,10 @@ namespace SYDARIX
             if (listMyOrder_taokeTK3 != null && listMyOrder_taokeTK3.Count != 0)
             {
                 List<RefundOrder> refundorderList_taokeTK3 = new List<RefundOrder>();
-                str_refunfExcelFileName_taokeTK3 = MainForm.downloadpath + "\\TaokeIsvRefundDetailReport" + DateTime.Now.ToString("yyyyMMddHHmmss") + AliUser.MemberID + ".xls";
-                string Url2_taokeTK3 = "https://pub.alimama.com/report/getNewTbkRefundPaymentDetails.json?refundType=2&searchType=1&DownloadID=DOWNLOAD_EXPORT_CPSPAYMENT_REFUND_OVERVIEW&startTime=" + StartTime + "&endTime=" + EndTime;
-                if (exceldownload(Url2_taokeTK3, str_refunfExcelFileName_taokeTK3, AliUser.AliCookie.CookieStr)) {
-                    refundorderList_taokeTK3 = readRefundfile(str_refunfExcelFileName_taokeTK3, AliUser.AliNic, ref tableRefundList);
+                str_refundExcelFileName_taokeTK3 = MainForm.downloadpath + "\\TaokeIsvRefundDetailReport" + DateTime.Now.ToString("yyyyMMddHHmmss") + AliUser.MemberID + ".xls";
+                string refundUrl_taokeTK3 = "https://pub.alimama.com/report/getNewTbkRefundPaymentDetails.json?refundType=2&searchType=1&DownloadID=DOWNLOAD_EXPORT_CPSPAYMENT_REFUND_OVERVIEW&startTime=" + StartTime + "&endTime=" + EndTime;
+                if (exceldownload(refundUrl_taokeTK3, str_refundExcelFileName_taokeTK3, AliUser.AliCookie.CookieStr)) {
+                    refundorderList_taokeTK3 = readRefundfile(str_refundExcelFileName_taokeTK3, AliUser.AliNic, ref tableRefundList);
                 }
                 else
                 {
@@ -281,13 +281,13 @@ namespace SYDARIX
             //5.1删除淘宝免费版得订单同步文件
             if (File.Exists(str_orderExcelFileName))
                 File.Delete(str_orderExcelFileName);
-            if (File.Exists(str_refunfExcelFileName))
-                File.Delete(str_refunfExcelFileName);
+            if (File.Exists(str_refundExcelFileName))
+                File.Delete(str_refundExcelFileName);
             //5.2删除淘宝导购版的订单同步文件
             if (File.Exists(str_orderExcelFileName_taokeTK3))
                 File.Delete(str_orderExcelFileName_taokeTK3);
-            if (File.Exists(str_refunfExcelFileName_taokeTK3))
-                File.Delete(str_refunfExcelFileName_taokeTK3);
+            if (File.Exists(str_refundExcelFileName_taokeTK3))
+                File.Delete(str_refundExcelFileName_taokeTK3);
             //5.3删除订单同步文件
             if (File.Exists(datafile))
                 File.Delete(datafile);
@@ -309,7 +309,7 @@ namespace SYDARIX
             // The file is opened with FileMode.Create, so an existing file of that name is
             // overwritten. Returns false on any exception or when the body is not an Excel file.
             // The file is left on disk either way and tongbu deletes it.
-            bool flg = true;
+            bool downloaded = true;
             try
             {
                 HttpWebRequest req = (HttpWebRequest)WebRequest.Create(url);
@@ -330,15 +330,15 @@ namespace SYDARIX
                 // failed download.
                 if (!NPOIExcelHelper.fileIsExcel(strFileName))
                 {
-                    flg = false;
+                    downloaded = false;
                 }
             }
             catch (Exception ex)
             {
-                flg = false;
+                downloaded = false;
                 MainForm._DisLog("同步订单异常（download）：" + ex.Message);
             }
-            return flg;
+            return downloaded;
         }
 
         /// <summary>
@@ -664,7 +664,7 @@ namespace SYDARIX
                 conn = new System.Data.OleDb.OleDbConnection(strCon);
                 conn.Open();
                 // The sheet must be named Page1.
-                odda = new System.Data.OleDb.OleDbDataAdapter(string.Format("SELECT * FROM [Page1$]"), conn);
+                odda = new System.Data.OleDb.OleDbDataAdapter("SELECT * FROM [Page1$]", conn);
                 odda.Fill(ds);
             }
             catch (Exception ex)
@@ -688,25 +688,25 @@ namespace SYDARIX
         /// 订单退款状态校验设置
         /// </summary>
         /// <param name="listMyOrder"></param>
-        /// <param name="refundOrder"></param>
-        private void checkRefundOrder(ref List<MyOrder> listMyOrder, List<RefundOrder> refundOrder)
+        /// <param name="refundOrderList"></param>
+        private void checkRefundOrder(ref List<MyOrder> listMyOrder, List<RefundOrder> refundOrderList)
         {
             // Changes statuses in place and also removes matched entries from the caller's refund
             // list.
-            if (listMyOrder == null || refundOrder == null) return;
+            if (listMyOrder == null || refundOrderList == null) return;
             for (int i = 0; i < listMyOrder.Count; i++)
             {
                 // Only settled orders (status 3) are checked.
                 if (listMyOrder[i].payStatus == 3)
                 {
-                    for (int j = 0; j < refundOrder.Count; j++)
+                    for (int j = 0; j < refundOrderList.Count; j++)
                     {
                         // Orders are matched by order ID and goods name, not by sub-order ID.
-                        if (refundOrder[j].orderid.Equals(listMyOrder[i].orderid) && refundOrder[j].goods.Equals(listMyOrder[i].goods))
+                        if (refundOrderList[j].orderid.Equals(listMyOrder[i].orderid) && refundOrderList[j].goods.Equals(listMyOrder[i].goods))
                         {
                             // Status 5 means the refund was created within 15 days of settlement,
                             // and 6 means later.
-                            if (refundOrder[j].isNotExceed15day)
+                            if (refundOrderList[j].isNotExceed15day)
                             {
                                 listMyOrder[i].payStatus = 5;
                             }
@@ -716,7 +716,7 @@ namespace SYDARIX
                             }
                             // Each refund row marks at most one order. Two identical goods lines
                             // in one parent need two refund rows.
-                            refundOrder.RemoveAt(j);
+                            refundOrderList.RemoveAt(j);
                             break;
                         }
                     }
@@ -733,7 +733,7 @@ namespace SYDARIX
         private bool writefile(string datafile, List<MyOrder> listMyOrder)
         {
             // Returns false on any error, including a failed FTP upload.
-            bool flag = false;
+            bool uploaded = false;
             try
             {
                 var fs = new FileStream(datafile, FileMode.Create);
@@ -741,11 +741,9 @@ namespace SYDARIX
                 // The first line holds the account, and each later line holds one order in
                 // MyOrder.ToString format.
                 sw.WriteLine(MyUserSettings.User_Account);
-                string orderStr;
                 foreach (var order in listMyOrder)
                 {
-                    orderStr = order.ToString();
-                    sw.WriteLine(orderStr);
+                    sw.WriteLine(order.ToString());
                     sw.Flush();
                 }
                 sw.Close();
@@ -756,15 +754,15 @@ namespace SYDARIX
                 MyFtpWeb myftp = new MyFtpWeb("203.0.113.10", "in", "ftpuser", "FTP_PASSWORD_PLACEHOLDER");
                 myftp.Upload(datafile);
                 myftp.Upload(Path.ChangeExtension(datafile, ".end"));
-                flag= true;
+                uploaded= true;
             }
 
             catch (Exception ex)
             {
                 MainForm._DisLog("同步订单异常（write）：" + ex.Message);
-                return flag;
+                return uploaded;
             }
-            return flag;
+            return uploaded;
              
         }
 

@@ -21,7 +21,7 @@ namespace SYDARIX
         public DateTime LoginTime = DateTime.Now;
         public List<UserGuide> UserGuides = new List<UserGuide>();
 
-        public bool updateing=false;
+        public bool updating=false;
 
         public bool HighAPIIsLogin = false;
         public string HighAPIToken = "";
