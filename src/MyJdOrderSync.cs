@@ -93,9 +93,9 @@ namespace SYDARIX
                 http.RefererUrl = "https://union.jd.com/report";
                 JObject para = new JObject { ["startDate"] = StartTime, ["endDate"] = EndTime, ["timeType"] = 1, ["pageNum"] = pageNum, ["pageSize"] = PageSize };
                 http.PostData = Encoding.UTF8.GetBytes(para.ToString());
-                bool flag;
-                JdOrderDetailJson.JdOrderDetail detail = JsonFormat.Str_To_Class<JdOrderDetailJson.JdOrderDetail>(http.HttpRequest(OrderDetailUrl, jdUser.JdCookie), out flag);
-                if (!flag || detail.Data == null)
+                bool parsed;
+                JdOrderDetailJson.JdOrderDetail detail = JsonFormat.Str_To_Class<JdOrderDetailJson.JdOrderDetail>(http.HttpRequest(OrderDetailUrl, jdUser.JdCookie), out parsed);
+                if (!parsed || detail.Data == null)
                 {
                     MainForm._DisLog("[" + DateTime.Now.ToString("yyyyMMdd HH:mm:ss") + "]京东订单明细下载失败！请等待下次同步");
                     return false;
