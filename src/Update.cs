@@ -17,7 +17,7 @@ namespace SYDARIX
         /// <summary>
         /// 更新脚本已启动（程序随后退出）
         /// </summary>
-        public bool updatepro = false;
+        public bool updateStarted = false;
 
         /// <summary>
         /// 程序所在目录（新程序和更新脚本放在这里）
@@ -147,7 +147,7 @@ namespace SYDARIX
                 return false;
             }
 
-            updatepro = true;
+            updateStarted = true;
             return true;
         }
     }

@@ -10,11 +10,11 @@ namespace SYDARIX
     {
         static string ver = string.Empty; static string log = string.Empty;
 
-        public static string GetPage(string url, Encoding Ec)
+        public static string GetPage(string url, Encoding encoding)
         {
             try
             {
-                HttpWebRequest Req = (HttpWebRequest)HttpWebRequest.Create(url.ToString());
+                HttpWebRequest Req = (HttpWebRequest)HttpWebRequest.Create(url);
                 Req.ServicePoint.Expect100Continue = true;
                 Req.Method = "GET";
                 Req.Timeout = 2000;
@@ -22,22 +22,22 @@ namespace SYDARIX
                 Req.UserAgent = "Mozilla/4.0 (compatible; MSIE 7.0; Windows NT 6.1; Trident/4.0; SLCC2; .NET CLR 2.0.50727; .NET CLR 3.5.30729; .NET CLR 3.0.30729; Media Center PC 6.0)";
                 Req.ContentType = "application/x-www-form-urlencoded";
                 using (HttpWebResponse res = (HttpWebResponse)Req.GetResponse())
-                using (StreamReader sr = new StreamReader(res.GetResponseStream(), Ec))
+                using (StreamReader sr = new StreamReader(res.GetResponseStream(), encoding))
                 {
                     return sr.ReadToEnd();
                 }
             }
             catch
             {
-                return GetPage2(url, Ec);
+                return GetPage2(url, encoding);
             }
         }
 
-        private static string GetPage2(string url, Encoding Ec)
+        private static string GetPage2(string url, Encoding encoding)
         {
             HttpWebRequest req = null;
             HttpWebResponse response = null;
-            StreamReader str = null;
+            StreamReader reader = null;
             try
             {
                 req = (HttpWebRequest)WebRequest.Create(url);
@@ -47,8 +47,8 @@ namespace SYDARIX
                 response = (HttpWebResponse)req.GetResponse();
                 if (response.StatusCode == HttpStatusCode.OK && response.ContentLength < 1048576)
                 {
-                    str = new StreamReader(response.GetResponseStream(), Ec);
-                    return str.ReadToEnd();
+                    reader = new StreamReader(response.GetResponseStream(), encoding);
+                    return reader.ReadToEnd();
                 }
             }
             catch (Exception ex)
@@ -62,9 +62,9 @@ namespace SYDARIX
                     response.Close();
                     response = null;
                 }
-                if (str != null)
+                if (reader != null)
                 {
-                    str.Close();
+                    reader.Close();
                 }
                 if (req != null)
                 {
@@ -95,9 +95,9 @@ namespace SYDARIX
         }
         public static void upd()
         {
-            Update up = new Update(ver, log, MyDefaultData.Def_SoftURL + MyDefaultData.Def_SoftName + "/Alike/" + MyDefaultData.Def_SoftName + ".exe");
-            Application.Run(up);
-            if (up.updatepro)
+            Update updateForm = new Update(ver, log, MyDefaultData.Def_SoftURL + MyDefaultData.Def_SoftName + "/Alike/" + MyDefaultData.Def_SoftName + ".exe");
+            Application.Run(updateForm);
+            if (updateForm.updateStarted)
                 Environment.Exit(0);
         }
     }

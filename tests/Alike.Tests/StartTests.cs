@@ -61,7 +61,7 @@ namespace SYDARIX.Tests
                 {
                     // the script needs Windows' cmd: here it is written but cannot start
                     Assert.False(up.doUpdate());
-                    Assert.False(up.updatepro);
+                    Assert.False(up.updateStarted);
                     Assert.Contains("update.bat", up.Message);
                 }
             }
