@@ -59,7 +59,7 @@ namespace SYDARIX
                 bindingConfig += "      <dependentAssembly>\r\n        <assemblyIdentity name=\"HtmlAgilityPack\" publicKeyToken=\"bd319b19eaf3b43a\" culture=\"neutral\" />\r\n        <bindingRedirect oldVersion=\"0.0.0.0-1.6.6.0\" newVersion=\"1.6.6.0\" />\r\n      </dependentAssembly>\r\n";
                 bindingConfig += "    </assemblyBinding>\r\n";
 
-                bool inded = false;
+                bool bindingEndFound = false;
                 string fileName = Application.StartupPath + @"/Alike.exe.config";
                 //  备份文件
                 string fileName_bak = Application.StartupPath + @"/Alike.exe.config.bak";
@@ -93,7 +93,7 @@ namespace SYDARIX
                 while (!sr.EndOfStream)
                 {
                     rowStr = sr.ReadLine();
-                    if (inded)
+                    if (bindingEndFound)
                     {
                         bindingConfig_after += rowStr;
                         // \r\n is added between lines but not after the last one, so a trailing
@@ -113,17 +113,17 @@ namespace SYDARIX
                     }
                     if (rowStr.ToLower().Trim().Equals("</assemblybinding>"))
                     {
-                        if (inded)
+                        if (bindingEndFound)
                         {
                             bindingConfig_before += bindingConfig_after;
                             bindingConfig_after = string.Empty;
                         }
-                        inded = true;
+                        bindingEndFound = true;
                     }
                 }
                 sr.Close();
                 //  没有程序集重定向时，放进 runtime 节（没有 runtime 节时新建一个）
-                if (!inded)
+                if (!bindingEndFound)
                 {
                     int at = bindingConfig_before.IndexOf("</runtime>");
                     if (at < 0)
