@@ -893,7 +893,7 @@ namespace SYDARIX
 		}
 		public static string GetShortUrlForSuo(string url)
 		{
-			string text = "";
+			string shortUrl = "";
 			if (!url.StartsWith("http://suo.im"))
 			{
 				url = "http://suo.im/api.php?url=" + HttpUtility.UrlEncode(url, Encoding.UTF8);
@@ -903,14 +903,14 @@ namespace SYDARIX
 				HttpWebRequest httpWebRequest = (HttpWebRequest)WebRequest.Create(url);
 				HttpWebResponse httpWebResponse = (HttpWebResponse)httpWebRequest.GetResponse();
 				StreamReader streamReader = new StreamReader(httpWebResponse.GetResponseStream(), Encoding.UTF8);
-				text = streamReader.ReadToEnd();
+				shortUrl = streamReader.ReadToEnd();
 				streamReader.Close();
 			}
 			catch (Exception ex)
 			{
 				throw ex;
 			}
-			return text;
+			return shortUrl;
 		}
 		public static string GetShortUrlForAll(string url)
 		{
@@ -920,15 +920,15 @@ namespace SYDARIX
 				return url;
 			}
 			string result = string.Empty;
-			bool flag = false;
+			bool done = false;
 			int tries = 0;
 			do
 			{
 				switch (platform)
 				{
 				case "t.cn":
-					result = MyConvertClass.GetShortUrlForSina(url, out flag);
-					if (!flag)
+					result = MyConvertClass.GetShortUrlForSina(url, out done);
+					if (!done)
 					{
 						if (MyUserSettings.User_AutoChangePlat)
 						{
@@ -936,13 +936,13 @@ namespace SYDARIX
 						}
 						else
 						{
-							flag = true;
+							done = true;
 						}
 					}
 					break;
 				case "rrd.me":
-					result = MyConvertClass.GetShortUrlForRrd(url, out flag);
-					if (!flag)
+					result = MyConvertClass.GetShortUrlForRrd(url, out done);
+					if (!done)
 					{
 						if (MyUserSettings.User_AutoChangePlat)
 						{
@@ -950,13 +950,13 @@ namespace SYDARIX
 						}
 						else
 						{
-							flag = true;
+							done = true;
 						}
 					}
 					break;
 				case "c7.gg":
-					result = MyConvertClass.GetShortUrlForC7(url, out flag);
-					if (!flag)
+					result = MyConvertClass.GetShortUrlForC7(url, out done);
+					if (!done)
 					{
 						if (MyUserSettings.User_AutoChangePlat)
 						{
@@ -964,13 +964,13 @@ namespace SYDARIX
 						}
 						else
 						{
-							flag = true;
+							done = true;
 						}
 					}
 					break;
 				case "kks.me":
-					result = MyConvertClass.GetShortUrlForKks(url, out flag);
-					if (!flag)
+					result = MyConvertClass.GetShortUrlForKks(url, out done);
+					if (!done)
 					{
 						if (MyUserSettings.User_AutoChangePlat)
 						{
@@ -978,13 +978,13 @@ namespace SYDARIX
 						}
 						else
 						{
-							flag = true;
+							done = true;
 						}
 					}
 					break;
 				case "uee.me":
-					result = MyConvertClass.GetShortUrlForUee(url, out flag);
-					if (!flag)
+					result = MyConvertClass.GetShortUrlForUee(url, out done);
+					if (!done)
 					{
 						if (MyUserSettings.User_AutoChangePlat)
 						{
@@ -992,13 +992,13 @@ namespace SYDARIX
 						}
 						else
 						{
-							flag = true;
+							done = true;
 						}
 					}
 					break;
 				case "u6.gg":
-					result = MyConvertClass.GetShortUrlForU6(url, out flag);
-					if (!flag)
+					result = MyConvertClass.GetShortUrlForU6(url, out done);
+					if (!done)
 					{
 						if (MyUserSettings.User_AutoChangePlat)
 						{
@@ -1006,21 +1006,21 @@ namespace SYDARIX
 						}
 						else
 						{
-							flag = true;
+							done = true;
 						}
 					}
 					break;
 				default:
-					return MyConvertClass.GetShortUrlForSina(url, out flag);
+					return MyConvertClass.GetShortUrlForSina(url, out done);
 				}
 				tries++;
 			}
-			while (!flag && tries < 6);
+			while (!done && tries < 6);
 			return result;
 		}
 		public static string GetShortUrlForSina(string url, out bool succ)
 		{
-			string text = "";
+			string shortUrl = "";
 			succ = false;
 			string requestUrl = url;
 			if (!url.StartsWith("http://api.t.sina.com.cn"))
@@ -1037,8 +1037,8 @@ namespace SYDARIX
 				streamReader.Close();
 				if (!response.Contains("error_code\":"))
 				{
-					text = MyConvertClass.SubString(response, "url_short\":\"", "\"");
-					if (!string.IsNullOrEmpty(text))
+					shortUrl = MyConvertClass.SubString(response, "url_short\":\"", "\"");
+					if (!string.IsNullOrEmpty(shortUrl))
 					{
 						succ = true;
 					}
@@ -1046,18 +1046,18 @@ namespace SYDARIX
 			}
 			catch (Exception ex)
 			{
-				text = url;
+				shortUrl = url;
 				MainForm._DisLog("短链转换失败(Sina)，异常信息：" + ex.Message);
 			}
-			if (string.IsNullOrEmpty(text))
+			if (string.IsNullOrEmpty(shortUrl))
 			{
 				return url;
 			}
-			return text;
+			return shortUrl;
 		}
 		public static string GetShortUrlForRrd(string url, out bool succ)
 		{
-			string text = "";
+			string shortUrl = "";
 			succ = false;
 			string requestUrl = url;
 			if (!url.StartsWith("http://api.rrd.me"))
@@ -1074,8 +1074,8 @@ namespace SYDARIX
 				streamReader.Close();
 				if (response.Contains("error\":0"))
 				{
-					text = MyConvertClass.SubString(response, "url\":\"", "\"").Replace("\\/", "/");
-					if (!string.IsNullOrEmpty(text))
+					shortUrl = MyConvertClass.SubString(response, "url\":\"", "\"").Replace("\\/", "/");
+					if (!string.IsNullOrEmpty(shortUrl))
 					{
 						succ = true;
 					}
@@ -1083,18 +1083,18 @@ namespace SYDARIX
 			}
 			catch (Exception ex)
 			{
-				text = url;
+				shortUrl = url;
 				MainForm._DisLog("短链转换失败(Rrd)，异常信息：" + ex.Message);
 			}
-			if (string.IsNullOrEmpty(text))
+			if (string.IsNullOrEmpty(shortUrl))
 			{
 				return url;
 			}
-			return text;
+			return shortUrl;
 		}
 		public static string GetShortUrlForC7(string url, out bool succ)
 		{
-			string text = "";
+			string shortUrl = "";
 			succ = false;
 			string requestUrl = url;
 			if (!url.StartsWith("http://api.c7.gg"))
@@ -1111,8 +1111,8 @@ namespace SYDARIX
 				streamReader.Close();
 				if (response.Contains("error\":0"))
 				{
-					text = MyConvertClass.SubString(response, "url\":\"", "\"").Replace("\\/", "/");
-					if (!string.IsNullOrEmpty(text))
+					shortUrl = MyConvertClass.SubString(response, "url\":\"", "\"").Replace("\\/", "/");
+					if (!string.IsNullOrEmpty(shortUrl))
 					{
 						succ = true;
 					}
@@ -1120,18 +1120,18 @@ namespace SYDARIX
 			}
 			catch (Exception ex)
 			{
-				text = url;
+				shortUrl = url;
 				MainForm._DisLog("短链转换失败(C7)，异常信息：" + ex.Message);
 			}
-			if (string.IsNullOrEmpty(text))
+			if (string.IsNullOrEmpty(shortUrl))
 			{
 				return url;
 			}
-			return text;
+			return shortUrl;
 		}
 		public static string GetShortUrlForKks(string url, out bool succ)
 		{
-			string text = "";
+			string shortUrl = "";
 			succ = false;
 			string requestUrl = url;
 			if (!url.StartsWith("http://api.kks.me"))
@@ -1148,8 +1148,8 @@ namespace SYDARIX
 				streamReader.Close();
 				if (response.Contains("error\":0"))
 				{
-					text = MyConvertClass.SubString(response, "url\":\"", "\"").Replace("\\/", "/");
-					if (!string.IsNullOrEmpty(text))
+					shortUrl = MyConvertClass.SubString(response, "url\":\"", "\"").Replace("\\/", "/");
+					if (!string.IsNullOrEmpty(shortUrl))
 					{
 						succ = true;
 					}
@@ -1157,18 +1157,18 @@ namespace SYDARIX
 			}
 			catch (Exception ex)
 			{
-				text = url;
+				shortUrl = url;
 				MainForm._DisLog("短链转换失败(Kks)，异常信息：" + ex.Message);
 			}
-			if (string.IsNullOrEmpty(text))
+			if (string.IsNullOrEmpty(shortUrl))
 			{
 				return url;
 			}
-			return text;
+			return shortUrl;
 		}
 		public static string GetShortUrlForUee(string url, out bool succ)
 		{
-			string text = "";
+			string shortUrl = "";
 			succ = false;
 			string requestUrl = url;
 			if (!url.StartsWith("http://api.uee.me"))
@@ -1185,8 +1185,8 @@ namespace SYDARIX
 				streamReader.Close();
 				if (response.Contains("error\":0"))
 				{
-					text = MyConvertClass.SubString(response, "url\":\"", "\"").Replace("\\/", "/");
-					if (!string.IsNullOrEmpty(text))
+					shortUrl = MyConvertClass.SubString(response, "url\":\"", "\"").Replace("\\/", "/");
+					if (!string.IsNullOrEmpty(shortUrl))
 					{
 						succ = true;
 					}
@@ -1194,18 +1194,18 @@ namespace SYDARIX
 			}
 			catch (Exception ex)
 			{
-				text = url;
+				shortUrl = url;
 				MainForm._DisLog("短链转换失败(Uee)，异常信息：" + ex.Message);
 			}
-			if (string.IsNullOrEmpty(text))
+			if (string.IsNullOrEmpty(shortUrl))
 			{
 				return url;
 			}
-			return text;
+			return shortUrl;
 		}
 		public static string GetShortUrlForU6(string url, out bool succ)
 		{
-			string text = "";
+			string shortUrl = "";
 			succ = false;
 			string requestUrl = url;
 			if (!url.StartsWith("http://api.u6.gg"))
@@ -1222,8 +1222,8 @@ namespace SYDARIX
 				streamReader.Close();
 				if (response.Contains("error\":0"))
 				{
-					text = MyConvertClass.SubString(response, "url\":\"", "\"").Replace("\\/", "/");
-					if (!string.IsNullOrEmpty(text))
+					shortUrl = MyConvertClass.SubString(response, "url\":\"", "\"").Replace("\\/", "/");
+					if (!string.IsNullOrEmpty(shortUrl))
 					{
 						succ = true;
 					}
@@ -1231,14 +1231,14 @@ namespace SYDARIX
 			}
 			catch (Exception ex)
 			{
-				text = url;
+				shortUrl = url;
 				MainForm._DisLog("短链转换失败(U6)，异常信息：" + ex.Message);
 			}
-			if (string.IsNullOrEmpty(text))
+			if (string.IsNullOrEmpty(shortUrl))
 			{
 				return url;
 			}
-			return text;
+			return shortUrl;
 		}
 		public static void SetLinkLabelEnabled(int page, int pages, LinkLabel link1, LinkLabel link2, LinkLabel link3, LinkLabel link4)
 		{
